@@ -1,0 +1,9 @@
+namespace FarseerPhysics.Collision
+{
+    internal enum ManifoldType
+    {
+        Circles,
+        FaceA,
+        FaceB,
+    }
+}

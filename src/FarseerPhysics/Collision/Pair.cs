@@ -1,0 +1,8 @@
+namespace FarseerPhysics.Collision
+{
+    internal struct Pair
+    {
+        public int ProxyIdA;
+        public int ProxyIdB;
+    }
+}

@@ -1,0 +1,257 @@
+using FarseerPhysics.Collision;
+using FarseerPhysics.Common;
+using FarseerPhysics.Common.ConvexHull;
+using FarseerPhysics.Common.Decomposition;
+using FarseerPhysics.Common.PolygonManipulation;
+using FarseerPhysics.Factories;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+
+namespace TheBridge.LevelObjects
+{
+    /// <summary>
+    /// A library for static level tiles
+    /// </summary>
+    static class BoxStatic
+    {
+        static Vertices[] verts;
+
+        public static void Load()
+        {
+            verts = new Vertices[27];
+
+            verts[(int)BoxType.Medium0] = new Vertices(new Vector2[]
+            {
+                new Vector2(-45, -45-.00001f), 
+                new Vector2(45, -45-.00001f),
+                new Vector2(45, 45+.00001f),
+                new Vector2(-45, 45+.00001f),
+            });
+
+            verts[(int)BoxType.Medium1] = new Vertices(new Vector2[]
+            {
+                new Vector2(-45f, -89f), 
+                new Vector2(45f, -89f),
+                new Vector2(45f, 89f),
+                new Vector2(-45f, 89f),
+            });
+
+            verts[(int)BoxType.Medium2] = new Vertices(new Vector2[]
+            {
+                new Vector2(-45f, -267f), 
+                new Vector2(45f, -267f),
+                new Vector2(45f, 267f),
+                new Vector2(-45f, 267f),
+            });
+
+            verts[(int)BoxType.Large0] = new Vertices(new Vector2[]
+            {
+                new Vector2(-267f, -267f*2),
+                new Vector2(267f, -267f*2),
+                new Vector2(267, 267f*2),
+                new Vector2(-267, 267f*2)
+            });
+
+            verts[(int)BoxType.Large1] = new Vertices(new Vector2[]
+            {
+                new Vector2(-267f, -89*3), 
+                new Vector2(267, -267-.0001f),
+                new Vector2(267, 267+.0001f),
+                new Vector2(-267, 89*3),
+            });
+
+            verts[(int)BoxType.Flat0] = new Vertices(new Vector2[]
+            {
+                new Vector2(-178f, -45f), 
+                new Vector2(178f, -45f),
+                new Vector2(178f, 45f),
+                new Vector2(-178f, 45f),
+            });
+
+            verts[(int)BoxType.Flat1] = new Vertices(new Vector2[]
+            {
+                new Vector2(-178f, -89), 
+                new Vector2(178f, -89),
+                new Vector2(178f, 89),
+                new Vector2(-178f, 89),
+            });
+
+            verts[(int)BoxType.Flat2] = new Vertices(new Vector2[]
+            {
+                new Vector2(-178f, -89f*2), 
+                new Vector2(178f, -89f*2-.00002f),
+                new Vector2(178f, 89f*2+.00002f),
+                new Vector2(-178f, 89f*2),
+            });
+
+            verts[(int)BoxType.Small0] = new Vertices(new Vector2[]
+            {
+                new Vector2(-89f, -33f), 
+                new Vector2(89, -33f),
+                new Vector2(89, 33f),
+                new Vector2(-89f, 33f),
+            });
+
+            verts[(int)BoxType.Small1] = new Vertices(new Vector2[]
+            {
+                new Vector2(-89f, -45f), 
+                new Vector2(89, -45f),
+                new Vector2(89, 45f),
+                new Vector2(-89f, 45f),
+            });
+
+            verts[(int)BoxType.Small2] = new Vertices(new Vector2[]
+            {
+                new Vector2(-89f, -89f), 
+                new Vector2(89, -89f-.00001f),
+                new Vector2(89, 89f+.00001f),
+                new Vector2(-89f, 89f),
+            });
+
+            verts[(int)BoxType.Small3] = new Vertices(new Vector2[]
+            {
+                new Vector2(-89f, -89f*2), 
+                new Vector2(89, -89f*2),
+                new Vector2(89, 89f*2),
+                new Vector2(-89f, 89f*2),
+            });
+
+            verts[(int)BoxType.Tall2] = new Vertices(new Vector2[]
+            {
+                new Vector2(-89f, -89*15), 
+                new Vector2(89, -89*15),
+                new Vector2(89, 89*15),
+                new Vector2(-89f, 89*15),
+            });
+
+            verts[(int)BoxType.Long1] = new Vertices(new Vector2[]
+            {
+                new Vector2(-267f, -89f), 
+                new Vector2(267, -89f),
+                new Vector2(267, 89f),
+                new Vector2(-267f, 89f),
+            });
+
+            verts[(int)BoxType.Long2] = new Vertices(new Vector2[]
+            {
+                new Vector2(-267f, -89*1.5f), 
+                new Vector2(267, -89*1.5f),
+                new Vector2(267, 89*1.5f),
+                new Vector2(-267f, 89*1.5f),
+            });
+
+            verts[(int)BoxType.Long0] = new Vertices(new Vector2[]
+            {
+                new Vector2(-267f, -89f/2), 
+                new Vector2(267, -89/2f),
+                new Vector2(267, 89/2f),
+                new Vector2(-267f, 89/2f),
+            });
+
+            verts[(int)BoxType.Tall0] = new Vertices(new Vector2[]
+            {
+                new Vector2(-89f, -267f), 
+                new Vector2(89, -267f),
+                new Vector2(89, 267f),
+                new Vector2(-89f, 267),
+            });
+
+            verts[(int)BoxType.Tall1] = new Vertices(new Vector2[]
+            {
+                new Vector2(-89f, -267f*2), 
+                new Vector2(89, -267f*2),
+                new Vector2(89, 267f*2),
+                new Vector2(-89f, 267*2),
+            });
+
+            verts[(int)BoxType.Large2] = new Vertices(new Vector2[]
+            {
+                new Vector2(-178f*4, -89f*6), 
+                new Vector2(178*4, -89f*6),
+                new Vector2(178*4, 89f*6),
+                new Vector2(-178f*4, 89f*6),
+            });
+
+            verts[(int)BoxType.Long3] = new Vertices(new Vector2[]
+            {
+                new Vector2(-89f*5, -89f), 
+                new Vector2(89*5, -89f),
+                new Vector2(89*5, 89f),
+                new Vector2(-89f*5, 89f),
+            });
+
+            verts[(int)BoxType.Long4] = new Vertices(new Vector2[]
+            {
+                new Vector2(-267f*2, -89f), 
+                new Vector2(267*2, -89f),
+                new Vector2(267*2, 89f),
+                new Vector2(-267f*2, 89f),
+            });
+
+            verts[(int)BoxType.Large3] = new Vertices(new Vector2[]
+            {
+                new Vector2(-267f*2, -267f), 
+                new Vector2(267*2, -267f),
+                new Vector2(267*2, 267f),
+                new Vector2(-267f*2, 267f),
+            });
+
+            verts[(int)BoxType.Large4] = new Vertices(new Vector2[]
+            {
+                new Vector2(-267f*2, -267f*2), 
+                new Vector2(267*2, -267f*2),
+                new Vector2(267*2, 267f*2),
+                new Vector2(-267f*2, 267f*2),
+            });
+
+            verts[(int)BoxType.Long5] = new Vertices(new Vector2[]
+            {
+                new Vector2(-89f*15, -89f), 
+                new Vector2(89*15, -89f),
+                new Vector2(89*15, 89f),
+                new Vector2(-89f*15, 89f),
+            });
+
+            verts[(int)BoxType.Large5] = new Vertices(new Vector2[]
+            {
+                new Vector2(-89f*15, -89f*15), 
+                new Vector2(89*15, -89f*15),
+                new Vector2(89*15, 89f*15),
+                new Vector2(-89f*15, 89f*15),
+            });
+
+            verts[(int)BoxType.Tri0] = new Vertices(new Vector2[]
+            {
+                FromGridPosition(-2.5f, -.5f),
+                FromGridPosition(-.5f, -2.5f),
+                FromGridPosition(2.5f, -2.5f),
+                FromGridPosition(2.5f, 2.5f),
+                FromGridPosition(-2.5f, 2.5f)
+            });
+
+            verts[(int)BoxType.Tri1] = new Vertices(new Vector2[]
+            {
+                FromGridPosition(-4f, -2f),
+                FromGridPosition(-2f, -4f),
+                FromGridPosition(4f, -4f),
+                FromGridPosition(4f, 4f),
+                FromGridPosition(-4f, 4f)
+            });
+        }
+
+        public static Vector2 FromGridPosition(float x, float y)
+        {
+            return new Vector2(178f * x, 178 * y);
+        }
+
+        public static Vertices Get(BoxType boxType)
+        {
+            return verts[(int)boxType];
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// TheBridge.Screens.LevelResetScenerio
+
+namespace TheBridge.Screens {
+    internal enum LevelResetScenerio {
+        DeathBallKill,
+        DeathBallFallOff,
+        PlayerFallOff,
+        KeyFallOff,
+        PlayerTouchPlayer
+    }
+}

@@ -1,0 +1,13 @@
+namespace FarseerPhysics.Dynamics
+{
+    internal enum GravityPlane
+    {
+        Normal,
+        PlaneA,
+        PlaneB,
+        PlaneC,
+        PlaneD,
+        OffsetVector,
+        Null,
+    }
+}

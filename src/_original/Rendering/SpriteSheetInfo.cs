@@ -1,0 +1,14 @@
+namespace TheBridge.Rendering
+{
+    internal class SpriteSheetInfo
+    {
+        public string FilePath;
+        public bool HasLoaded;
+
+        public SpriteSheetInfo(string filepath)
+        {
+            HasLoaded = false;
+            FilePath = filepath;
+        }
+    }
+}
