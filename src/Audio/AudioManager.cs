@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Media;
 
 using TheBridge.Audio.Enums;
 using TheBridge.Clock;
-using TheBridge.GameElements.GameWorld;
+using static TheBridge.GameElements.GameWorld;
 using TheBridge.Mathematics;
 using TheBridge.Storage;
 

@@ -40,8 +40,8 @@ namespace TheBridge.LevelObjects.Gravity
 
                     //if the player is at or below the min angle, no more than half a turn away from it, and the input is not greater than 0
                     // or the player is at or above the max angle, no more than half a turn away from it, and the input is not less than 0
-                    if ((angle <= minAngle && Math.Abs(angle - minAngle) <= FarseerPhysics.Common.Settings.Pi && input <= 0)
-                        || (angle >= maxAngle && Math.Abs(angle - maxAngle) <= FarseerPhysics.Common.Settings.Pi && input >= 0))
+                    if ((angle <= minAngle && Math.Abs(angle - minAngle) <= MathHelper.Pi && input <= 0)
+                        || (angle >= maxAngle && Math.Abs(angle - maxAngle) <= MathHelper.Pi && input >= 0))
                     {
                         isBounding = true;
 

@@ -8,8 +8,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using TheBridge.Cameras;
 using TheBridge.Clock;
-using TheBridge.DebugState;
-using TheBridge.Editor.ObjectEditing;
 using TheBridge.GameElements;
 using TheBridge.LevelObjects;
 using TheBridge.LevelObjects.Gravity;

@@ -1,8 +1,6 @@
 using FarseerPhysics.Collision;
 using FarseerPhysics.Common;
-using FarseerPhysics.Common.ConvexHull;
 using FarseerPhysics.Common.Decomposition;
-using FarseerPhysics.Common.PolygonManipulation;
 using FarseerPhysics.Factories;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -23,7 +21,7 @@ namespace TheBridge.LevelObjects
 
         public static void Load()
         {
-            verts = new Vertices[27];
+            verts = new Vertices[System.Enum.GetValues(typeof(BoxType)).Length];
 
             verts[(int)BoxType.Medium0] = new Vertices(new Vector2[]
             {
@@ -242,6 +240,16 @@ namespace TheBridge.LevelObjects
                 FromGridPosition(4f, 4f),
                 FromGridPosition(-4f, 4f)
             });
+
+            // The grid boxes (N by M grid cells of 178, "p5" = half a cell) are the boxes above under their other names
+            BoxType[] gridBoxes = { BoxType.boxp5byp5, BoxType.Medium0, BoxType.boxp5by1, BoxType.Medium1, BoxType.boxp5by3, BoxType.Medium2,
+                BoxType.box1byp3, BoxType.Small0, BoxType.box1byp5, BoxType.Small1, BoxType.box1by1, BoxType.Small2, BoxType.box1by2, BoxType.Small3,
+                BoxType.box1by3, BoxType.Tall0, BoxType.box2byp5, BoxType.Flat0, BoxType.box2by1, BoxType.Flat1, BoxType.box2by2, BoxType.Flat2,
+                BoxType.box3byp5, BoxType.Long0, BoxType.box3by1, BoxType.Long1, BoxType.box3by1p5, BoxType.Long2, BoxType.box3by3, BoxType.Large1,
+                BoxType.box3by6, BoxType.Large0, BoxType.box6by1, BoxType.Long4, BoxType.box6by3, BoxType.Large3, BoxType.box6by6, BoxType.Large4,
+                BoxType.box8by6, BoxType.Large2, BoxType.box15by1, BoxType.Long5, BoxType.box15by15, BoxType.Large5 };
+            for (int i = 0; i < gridBoxes.Length; i += 2)
+                verts[(int)gridBoxes[i]] = verts[(int)gridBoxes[i + 1]];
         }
 
         public static Vector2 FromGridPosition(float x, float y)

@@ -16,24 +16,15 @@ using TheBridge.Clock;
 using TheBridge.GameElements;
 using TheBridge.LevelObjects;
 using TheBridge.LevelObjects.Gravity;
-using TheBridge.LevelObjects.Gravity.GravityRamps;
 using TheBridge.LevelObjects.Mechanics;
 using TheBridge.LevelObjects.PhysicalObjects;
-using TheBridge.LevelObjects.PhysicalObjects.Characters.Player;
 using TheBridge.LevelObjects.Platforms.Death;
-using TheBridge.LevelObjects.Platforms.Gravity;
-using TheBridge.LevelObjects.Platforms.Gravity.GravityPlatforms;
 using TheBridge.LevelObjects.Platforms.Standard;
 using TheBridge.LevelObjects.SceneryObjects;
-using TheBridge.Library.System;
 using TheBridge.Mathematics.AreaRegions;
 using TheBridge.Rendering;
 using TheBridge.Storage;
 using TheBridge.Screens;
-using TheBridge.LevelObjects.Mechanics.Buttons;
-using TheBridge.LevelObjects.SceneryObjects.Doors;
-using TheBridge.LevelObjects.PhysicalObjects.Collectibles;
-using TheBridge.LevelObjects.Gravity.WormHoles;
 using TheBridge.Levels.Enums;
 
 namespace TheBridge.Levels
@@ -93,7 +84,7 @@ namespace TheBridge.Levels
             hasShownVortexHint = false;
 
             GameWorld.audioManager.LoadSong("Air Prelude", @"Music\Air Prelude");
-            GameWorld.audioManager.SongPlay("Air Prelude");
+            GameWorld.audioManager.SongPlay("Air Prelude", true);
             ShadowDisplay.ResumeThread();
         }
 
@@ -253,7 +244,7 @@ namespace TheBridge.Levels
                 new CircleArea(
                     new Vector2(1305, -639),
                     170));
-            LevelObjects.Add(new Tree(this, .325f, ImageType.Blank, ImageType.Blank, Vector2.Zero, 12000000, treearea));
+            LevelObjects.Add(new Tree(this, .325f, ImageType.Blank, ImageType.Blank, Vector2.Zero, 12000000, treearea, false));
 
 
             var box = new Vertices(new[]

@@ -54,6 +54,7 @@ namespace TheBridge.Rendering {
         Wisp,
         touchui,
         LoadingAnimation,
-        XboxButtons
+        XboxButtons,
+        TouchControls = touchui
     }
 }

@@ -6,6 +6,7 @@ namespace TheBridge.Screens {
         DeathBallFallOff,
         PlayerFallOff,
         KeyFallOff,
-        PlayerTouchPlayer
+        PlayerTouchPlayer,
+        PlayerDeath = DeathBallKill
     }
 }

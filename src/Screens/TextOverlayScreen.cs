@@ -11,6 +11,8 @@ namespace TheBridge.Screens
     {
         #region Constructors
 
+        public TextOverlayScreen(List<string> text, List<Microsoft.Xna.Framework.Vector2> centerPositions, long duration) : this(text, centerPositions, duration, false) { }
+
         public TextOverlayScreen(List<string> text, List<Microsoft.Xna.Framework.Vector2> centerPositions, long duration, bool moveWithCamera) : this(text, centerPositions, duration, moveWithCamera, 0.288f) { }
 
         public TextOverlayScreen(List<string> text, List<Microsoft.Xna.Framework.Vector2> centerPositions, long duration, bool moveWithCamera, float scale)

@@ -860,15 +860,6 @@ namespace BmFont {
             Load_segoekorean_7(font);
             Load_segoekorean_8(font);
             Load_segoekorean_9(font);
-            Load_segoekorean_10(font);
-            Load_segoekorean_11(font);
-            Load_segoekorean_12(font);
-            Load_segoekorean_13(font);
-            Load_segoekorean_14(font);
-            Load_segoekorean_15(font);
-            Load_segoekorean_16(font);
-            Load_segoekorean_17(font);
-            Load_segoekorean_18(font);
             Load_segoekorean_19(font);
             Load_segoekorean_20(font);
             Load_segoekorean_21(font);

@@ -598,15 +598,6 @@ namespace BmFont
 			Load_segoechinese_28(fontFile);
 			Load_segoechinese_29(fontFile);
 			Load_segoechinese_30(fontFile);
-			Load_segoechinese_31(fontFile);
-			Load_segoechinese_32(fontFile);
-			Load_segoechinese_33(fontFile);
-			Load_segoechinese_34(fontFile);
-			Load_segoechinese_35(fontFile);
-			Load_segoechinese_36(fontFile);
-			Load_segoechinese_37(fontFile);
-			Load_segoechinese_38(fontFile);
-			Load_segoechinese_39(fontFile);
 			Load_segoechinese_40(fontFile);
 			Load_segoechinese_41(fontFile);
 			Load_segoechinese_42(fontFile);

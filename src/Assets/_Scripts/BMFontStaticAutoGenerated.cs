@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Font = UnityEngine.Font;
-using Rect = UnityEngine.Rect;
 
 namespace BmFont
 {

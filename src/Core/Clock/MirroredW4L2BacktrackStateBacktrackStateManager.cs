@@ -1,20 +1,9 @@
 namespace TheBridge.Clock {
 	using TheBridge.Levels;
 	using Microsoft.Xna.Framework;
-	using TheBridge.Levels.World00;
-	using TheBridge.Levels.World1;
-	using TheBridge.Levels.World2;
-	using TheBridge.Levels.World3;
-	using TheBridge.Levels.World4;
-	using TheBridge.Levels.World5;
-	using TheBridge.Levels.World6;
 	using TheBridge.Levels.Hub;
-	using TheBridge.LevelObjects.Graphics.Background;
-	using TheBridge.LevelObjects.Graphics.LevelObjectList;
-	using TheBridge.LevelObjects.Light;
 	using TheBridge.LevelObjects.Mechanics;
 	using TheBridge.LevelObjects.Mechanics.Enums;
-	using TheBridge.LevelObjects.Input;
 	using TheBridge.LevelObjects.Gravity;
 
 	internal class MirroredW4L2BacktrackStateBacktrackStateManager: IBacktrackStateManager {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.LevelObjects.Gravity;
-using TheBridge.LevelObjects.Display;
 
 namespace TheBridge.Clock
 {

@@ -6,8 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TheBridge.Clock;
-using TheBridge.Clock.Enums;
-using TheBridge.Conversations;
 using TheBridge.GameElements;
 using TheBridge.LevelObjects;
 using TheBridge.LevelObjects.Mechanics;
@@ -17,12 +15,9 @@ using TheBridge.LevelObjects.Platforms.Standard;
 using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.LevelObjects.Gravity;
 using TheBridge.LevelObjects.SceneryObjects;
-using TheBridge.Progression;
 using TheBridge.Rendering;
 using TheBridge.Screens;
 using Microsoft.Xna.Framework.Input;
-using TheBridge.Windows;
-using TheBridge.LevelObjects.Enums;
 
 namespace TheBridge.Levels
 {

@@ -91,7 +91,7 @@ namespace TheBridge.Levels
             background = new Rendering.BackgroundManager(this, ImageType.BackgroundSea);
 
             if (GameElements.GameWorld.EnableDarkWorlds)
-                this.twoPlayerHelper = new TheBridge.GameElements.TwoPlayerHelper(this, 0.77f, enableInverseRPSControl: true);
+                this.twoPlayerHelper = new TheBridge.GameElements.TwoPlayerHelper(this, 0.77f, true);
 
             AddGoal();
             SetPlayerSpawnPoint();
@@ -114,12 +114,12 @@ namespace TheBridge.Levels
             base.AddGoal();
 
             if (!GameElements.GameWorld.EnableDarkWorlds)
-                LevelObjects.Add(goal = new Goal(this, new Vector2(-193f, 165f), 4.19f, 0.1001f, LevelManager.GetNextLevel(levelTitle), ImageType.DoorwayInverted, outPort: true));
+                LevelObjects.Add(goal = new Goal(this, new Vector2(-193f, 165f), 4.19f, 0.1001f, LevelManager.GetNextLevel(levelTitle), ImageType.DoorwayInverted, false, true));
             else
             {
-                LevelObjects.Add(goal = new Goal(this, new Vector2(359.54f, 183.82f), 2.095183f, 0.1001f, LevelTitle.Null, ImageType.DoorwayInverted, outPort: true));
+                LevelObjects.Add(goal = new Goal(this, new Vector2(359.54f, 183.82f), 2.095183f, 0.1001f, LevelTitle.Null, ImageType.DoorwayInverted, false, true));
                 goal.PlayEnterDoorNoiseIfLevelIsNull = false;
-                LevelObjects.Add(goal2 = new Goal(this, new Vector2(-591.6f, -140.64f), -4.176176f, 0.1001f, LevelTitle.Null, ImageType.DoorwayInverted, outPort: true));
+                LevelObjects.Add(goal2 = new Goal(this, new Vector2(-591.6f, -140.64f), -4.176176f, 0.1001f, LevelTitle.Null, ImageType.DoorwayInverted, false, true));
                 goal2.PlayEnterDoorNoiseIfLevelIsNull = false;
 
                 twoPlayerHelper.goals.Add(goal);
@@ -138,10 +138,10 @@ namespace TheBridge.Levels
                 DynamicBodies.Add(leftKey = new Key(this, 0.16f, goal, new Vector2(-350f, 165f), 2.089596f, GravityPlane.Normal));
                 LevelObjects.Add(new Chain(this, leftKey, new Vector2(-120, 105)));
 
-                DynamicBodies.Add(rightBall = new DeathBall(this, 0.12511f, new Vector2(266.3789f, 627.0854f), 14.99211f, GravityPlane.PlaneC, causeDeathToPlayers: true));
+                DynamicBodies.Add(rightBall = new DeathBall(this, 0.12511f, new Vector2(266.3789f, 627.0854f), 14.99211f, GravityPlane.PlaneC));
                 rightBall.UseBlueOverlay = true;
 
-                DynamicBodies.Add(topBall = new DeathBall(this, 0.27511f, new Vector2(92.75769f, -359.8f), 19.35693f, GravityPlane.PlaneC, causeDeathToPlayers: true));
+                DynamicBodies.Add(topBall = new DeathBall(this, 0.27511f, new Vector2(92.75769f, -359.8f), 19.35693f, GravityPlane.PlaneC));
                 topBall.UseBlueOverlay = true;
             }
         }
@@ -284,7 +284,7 @@ namespace TheBridge.Levels
                                                  new Vector2(-751.2181f, 61.25351f),
                                                  new Vector2(-321.2181f, -187.7465f))
     
-                                   , isStatic: true));
+                                   , true));
 
             PhysicalBodies.Add(new Platform(this, 0.155f, new Vector2(-506.6f, 146f), 0f,
                                     new Vertices(new Vector2(31.2179f, -711.9482f),
@@ -427,7 +427,7 @@ namespace TheBridge.Levels
                                                  new Vector2(-323.7821f, -506.9482f),
                                                  new Vector2(-62.7821f, -657.9482f))
 
-                                   , isStatic: true));
+                                   , true));
 
             PhysicalBodies.Add(new Platform(this, 0.105f, new Vector2(506.4f, 418f), 0f, new Vertices(new Vector2(-40.57611f, -710.352f),
                                                                   new Vector2(240.4239f, -710.352f),
@@ -566,13 +566,13 @@ namespace TheBridge.Levels
                                                                   new Vector2(-629.5761f, 309.648f),
                                                                   new Vector2(-213.5761f, -411.352f)
 
-                                   ), isStatic: true));
+                                   ), true));
 
-            PhysicalBodies.Add(new Platform(this, 0.11f, new Vector2(727.85f, -16.05f), 0f, BoxStatic.Get(BoxType.box1by1), isStatic: true));
-            PhysicalBodies.Add(new Platform(this, 0.21f, new Vector2(296f, -740.9f), 0f, BoxStatic.Get(BoxType.box3byp5), isStatic: true));
-            PhysicalBodies.Add(new Platform(this, 0.16f, new Vector2(-632f, 170.75f), MathHelper.Pi / 3, BoxStatic.Get(BoxType.box3by1), isStatic: true));
-            PhysicalBodies.Add(new Platform(this, 0.21f, new Vector2(-78.6f, 83f), (float)(4.1887903f), BoxStatic.Get(BoxType.box3byp5), isStatic: true));
-            PhysicalBodies.Add(new Platform(this, 0.21f, new Vector2(-372.6f, 390f), (float)(6.8067846f), BoxStatic.Get(BoxType.box3byp5), isStatic: true));
+            PhysicalBodies.Add(new Platform(this, 0.11f, new Vector2(727.85f, -16.05f), 0f, BoxStatic.Get(BoxType.box1by1), true));
+            PhysicalBodies.Add(new Platform(this, 0.21f, new Vector2(296f, -740.9f), 0f, BoxStatic.Get(BoxType.box3byp5), true));
+            PhysicalBodies.Add(new Platform(this, 0.16f, new Vector2(-632f, 170.75f), MathHelper.Pi / 3, BoxStatic.Get(BoxType.box3by1), true));
+            PhysicalBodies.Add(new Platform(this, 0.21f, new Vector2(-78.6f, 83f), (float)(4.1887903f), BoxStatic.Get(BoxType.box3byp5), true));
+            PhysicalBodies.Add(new Platform(this, 0.21f, new Vector2(-372.6f, 390f), (float)(6.8067846f), BoxStatic.Get(BoxType.box3byp5), true));
         }
 
         public override void AddAdditionalLevelObjects()
@@ -614,7 +614,7 @@ namespace TheBridge.Levels
             GravityInverterRegion temp;
             Vertices verticesForLeftInverter = new Vertices(new Vector2[] { verticesForBodiesAtLeft[0], verticesForBodiesAtLeft[1], verticesForBodiesAtLeft[2], verticesForBodiesAtLeft[3] });
             verticesForLeftInverter.Rotate(MathHelper.Pi / 6);
-            LevelObjects.Add(temp = new GravityInverterRegion(this, verticesForLeftInverter, new Vector2(51f, 532f), new Vector2(20, 503f), 0.175f, 0.125f, angleRange_worldLeft, new Vector2(17, 511f), 0.805f, new Vector2(108, 562), 0.805f, 0.28f, outputSpotIsRelative: false, outputSpotUsesAngle: false, outputSpotRelativeToInput: true));
+            LevelObjects.Add(temp = new GravityInverterRegion(this, verticesForLeftInverter, new Vector2(51f, 532f), new Vector2(20, 503f), 0.175f, 0.125f, angleRange_worldLeft, new Vector2(17, 511f), 0.805f, new Vector2(108, 562), 0.805f, 0.28f));
             temp.DrawHelperUI = false;
 
             if (GameElements.GameWorld.EnableDarkWorlds)
@@ -627,7 +627,7 @@ namespace TheBridge.Levels
             Vertices verticesForRightInverter = new Vertices(new Vector2[] { verticesForBodiesAtLeft[0], verticesForBodiesAtLeft[1], verticesForBodiesAtLeft[2], verticesForBodiesAtLeft[3] });
             verticesForRightInverter.Rotate(5 * MathHelper.Pi / 6);
             LevelObjects.Add(temp = new GravityInverterRegion(this, verticesForRightInverter,
-                new Vector2(-338f, -297), new Vector2(-330, -300), 0.175f, 0.275f, angleRange_worldRight, new Vector2(-289, -323), 0.801f, new Vector2(-379, -269), 0.801f, 0.28f, outputSpotIsRelative: false, outputSpotUsesAngle: false, outputSpotRelativeToInput: true));
+                new Vector2(-338f, -297), new Vector2(-330, -300), 0.175f, 0.275f, angleRange_worldRight, new Vector2(-289, -323), 0.801f, new Vector2(-379, -269), 0.801f, 0.28f));
             temp.ForcedInversionOutputSpot = new Vector2(-260.8582f, -370.2155f);
             temp.DrawHelperUI = false;
 
@@ -640,7 +640,7 @@ namespace TheBridge.Levels
 
             Vertices verticesForTopInverter = new Vertices(new Vector2[] { verticesForBodiesAtLeft[0], verticesForBodiesAtLeft[1], verticesForBodiesAtLeft[2], verticesForBodiesAtLeft[3] });
             verticesForTopInverter.Rotate(-MathHelper.PiOver2);
-            LevelObjects.Add(temp = new GravityInverterRegion(this, verticesForTopInverter, new Vector2(578f, -222f), new Vector2(577, -278), 0.275f, 0.125f, angleRange_worldTop, new Vector2(575, -279), 0.802f, new Vector2(578, -174), 0.802f, 0.28f, outputSpotIsRelative: false, outputSpotUsesAngle: false, outputSpotRelativeToInput: true));
+            LevelObjects.Add(temp = new GravityInverterRegion(this, verticesForTopInverter, new Vector2(578f, -222f), new Vector2(577, -278), 0.275f, 0.125f, angleRange_worldTop, new Vector2(575, -279), 0.802f, new Vector2(578, -174), 0.802f, 0.28f));
             temp.DrawHelperUI = false;
 
             if (GameElements.GameWorld.EnableDarkWorlds)
@@ -674,7 +674,7 @@ namespace TheBridge.Levels
 
                 /* RAIN LOGIC */
                 RaindropManager rdm;
-                LevelObjects.Add(rdm = new RaindropManager(this, limitRainDepthToLayerDepth: 0.9f, yourGravity: GravityPlane.PlaneC, rainLength: 1.5f, hitAboveOrBelow: false, areaRegion: new TheBridge.Mathematics.AreaRegions.ContainingArea(new TheBridge.Mathematics.AreaRegions.CircleArea(new Vector2(96, -8), 1068))));
+                LevelObjects.Add(rdm = new RaindropManager(this, 0.9f, GravityPlane.PlaneC, 1.5f, false, new TheBridge.Mathematics.AreaRegions.ContainingArea(new TheBridge.Mathematics.AreaRegions.CircleArea(new Vector2(96, -8), 1068))));
                 rdm.ForceLowLDIfInThisDirection = -Rendering.PerspectiveFinder.GetOffsetVector();
 
                 for (int i = 0; i < PhysicalBodies.Count; i++)

@@ -49,6 +49,11 @@ namespace TheBridge.LevelObjects.SceneryObjects
 			Frame = 0;
 		}
 
+		public SingleImageScenery(Level level, float layerDepth, ImageType imageType, Vector2 worldPosition)
+			: this(level, layerDepth, imageType, worldPosition, 0)
+		{
+		}
+
 		public SingleImageScenery(Level level, float layerDepth, ImageType imageType, Vector2 worldPosition, float rotation,
 			List<PhysicalBody> collideableFriends, float scale)
 			: this(level, layerDepth, imageType, worldPosition, rotation)
@@ -58,8 +63,8 @@ namespace TheBridge.LevelObjects.SceneryObjects
 		}
 
 
-		public SingleImageScenery(Level level, float layerDepth, ImageType imageType, Vector2 worldPosition, float rotation, float scale)
-			: this(level, layerDepth, imageType, worldPosition, rotation)
+		public SingleImageScenery(Level level, float depth, ImageType type, Vector2 position, float rotation, float scale)
+			: this(level, depth, type, position, rotation)
 		{
 			this.scale = Vector2.One*scale;
 		}

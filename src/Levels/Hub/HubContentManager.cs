@@ -6,15 +6,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 
 using TheBridge.Clock;
-using TheBridge.Persistence;
 using TheBridge.Rendering;
-using TheBridge.ScreenFramework;
 using TheBridge.Screens;
 using TheBridge.GameElements;
 using TheBridge.Mathematics;
 using TheBridge.Mathematics.AreaRegions;
-using TheBridge.Mathematics.Splines;
-using TheBridge.GameElements.Blocks;
 using TheBridge.Levels.Enums;
 using TheBridge.Cameras;
 using TheBridge.Storage;

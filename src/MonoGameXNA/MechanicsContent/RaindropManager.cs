@@ -49,6 +49,11 @@ namespace TheBridge.LevelObjects.Mechanics
         ///     1 for drops no
         ///     further from camera than camera size
         /// </param>
+        public RaindropManager(Level level, float layerDepth, GravityPlane gravityPlane, float radiusMultiplierForSpawnWindow, bool ignoreCollisionChecking)
+            : this(level, layerDepth, gravityPlane, radiusMultiplierForSpawnWindow, ignoreCollisionChecking, null)
+        {
+        }
+
         public RaindropManager(Level level, float layerDepth, GravityPlane gravityPlane, float radiusMultiplierForSpawnWindow, bool ignoreCollisionChecking, ContainingArea levelBounds)
             : this(level, layerDepth, gravityPlane, radiusMultiplierForSpawnWindow, ignoreCollisionChecking, levelBounds, 1)
         {

@@ -1,6 +1,5 @@
 using TheBridge.LevelObjects.Mechanics;
 using TheBridge.LevelObjects.Mechanics.Enums;
-using TheBridge.Screens.Overlays;
 
 namespace TheBridge.Clock
 {

@@ -8,7 +8,6 @@ using TheBridge.GameElements;
 using TheBridge.Input.Enums;
 using TheBridge.LevelObjects.Mechanics.Enums;
 using TheBridge.Levels;
-using TheBridge.Screens.Overlays;
 
 namespace TheBridge.Clock
 {

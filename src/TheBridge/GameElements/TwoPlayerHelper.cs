@@ -327,7 +327,7 @@ namespace TheBridge.GameElements
 					if (shakeIntensity > 0)
 					{
 						if (!TimeBacktracker.IsActive())
-							GameWorld.controller.Rumble(0.3f*shakeIntensity, 0.3f*shakeIntensity);
+							GameWorld.controller.Rumble(0.3f*shakeIntensity, 0.3f*shakeIntensity, 2500000);
 						float rotationIntensity = shakeIntensity*MathHelper.PiOver4*0.006f;
 						shakeIntensity *= 5;
 						CameraShaker.PositionDisplacement.X = (float) (mirroredPlayer.level.random.NextDouble()*2*shakeIntensity - shakeIntensity);

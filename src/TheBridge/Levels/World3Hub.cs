@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using TheBridge.Entities;
 using TheBridge.Levels.Enums;
 using TheBridge.Rendering;
 using TheBridge.GameElements;

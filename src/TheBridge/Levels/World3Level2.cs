@@ -200,8 +200,8 @@ namespace TheBridge.Levels
             LevelObjects.Add(new EscherianTriggerRegion(this, BoxStatic.Get(BoxType.box1by1), new Vector2(712, 890), verticals, horizontals, 0.633f));
             LevelObjects.Add(new EscherianTriggerRegion(this, BoxStatic.Get(BoxType.box1by1), new Vector2(356, 890), verticals, horizontals, 0.569f));
             LevelObjects.Add(new EscherianTriggerRegion(this, BoxStatic.Get(BoxType.box1by1), new Vector2(178, 712), horizontals, verticals, 0.14f));
-            LevelObjects.Add(new EscherianTriggerRegion(this, BoxStatic.Get(BoxType.box1by1), new Vector2(356, 712), horizontals, verticals, 0.13f, blockBlocksPlayer: false, blockedByPlayer: true));
-            LevelObjects.Add(new EscherianTriggerRegion(this, BoxStatic.Get(BoxType.box1by1), new Vector2(712, 712), horizontals, verticals, 0.13f, blockBlocksPlayer: false, blockedByPlayer: true));
+            LevelObjects.Add(new EscherianTriggerRegion(this, BoxStatic.Get(BoxType.box1by1), new Vector2(356, 712), horizontals, verticals, 0.13f, false, true));
+            LevelObjects.Add(new EscherianTriggerRegion(this, BoxStatic.Get(BoxType.box1by1), new Vector2(712, 712), horizontals, verticals, 0.13f, false, true));
 
             LevelObjects.Add(inverterRegion = new GravityInverterRegion(this, BoxStatic.Get(BoxType.box1by3), new Vector2(534, 534), new Vector2(534, 534), 0.155f, 0.13f, new Vector2(552, 733), 0.9025f, new Vector2(552, 376), 0.9025f, 0.333f));
         }

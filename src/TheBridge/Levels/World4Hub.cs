@@ -14,7 +14,6 @@ using FarseerPhysics.Factories;
 using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.Levels.Enums;
 using TheBridge.GameElements;
-using TheBridge.LevelEditor;
 using TheBridge.Mathematics.AreaRegions;
 using TheBridge.Levels.LevelActionDelegates;
 using TheBridge.Levels.Hub;

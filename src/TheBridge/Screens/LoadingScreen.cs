@@ -11,34 +11,23 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Storage;
 
 using TheBridge.LevelObjects;
-using TheBridge.LevelObjects.Map;
 using TheBridge.LevelObjects.Mechanics;
-using TheBridge.LevelObjects.Structs;
-using TheBridge.LevelObjects.Terrain;
 
-using TheBridge.Animations;
 using TheBridge.Clock;
-using TheBridge.Controls;
 using TheBridge.Effects;
 using TheBridge.GameElements;
 using TheBridge.Input;
 using TheBridge.Input.Enums;
 using TheBridge.Levels;
-using TheBridge.Levels.Achievements;
 using TheBridge.Levels.Enums;
 using TheBridge.Mathematics;
 using TheBridge.Mathematics.AreaRegions;
 using TheBridge.Particles;
 using TheBridge.Rendering;
 using TheBridge.Screens;
-using TheBridge.Sound;
-using TheBridge.ReferenceFrames;
-using TheBridge.Interface;
-using TheBridge.Interface.Button;
-using TheBridge.Particles.Particle;
+using Particle = TheBridge.Particles.Particle;
 
 
 namespace TheBridge.Screens
@@ -562,13 +551,13 @@ namespace TheBridge.Screens
 
         public long Duration;
 
-        public AreaRegions.ContainingArea Trigger;
+        public ContainingArea Trigger;
 
         public bool MoveWithCamera;
         
         public bool InvertedOnly, MirroredOnly, DontUseIfHasWonGame;
 
-        public TextOverlayData(Phrase[] text, Vector2[] position, long duration, AreaRegions.ContainingArea trigger, bool moveWithCamera, bool invertedOnly, bool mirroredOnly, bool dontUseIfHasWonGame)
+        public TextOverlayData(Phrase[] text, Vector2[] position, long duration, ContainingArea trigger, bool moveWithCamera, bool invertedOnly, bool mirroredOnly, bool dontUseIfHasWonGame)
         {
             this.Text = text.ToList();
             this.Position = position.ToList();

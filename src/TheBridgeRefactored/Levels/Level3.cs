@@ -551,7 +551,7 @@ namespace TheBridge.Levels
                 new Vector2(-187f, -147f)));
 
             // drop manager
-            LevelObjects.Add(new RaindropManager(this, 0.05f, GravityPlane.PlaneA, windForce: 1f, enableWind: true));
+            LevelObjects.Add(new RaindropManager(this, 0.05f, GravityPlane.PlaneA, 1f, true));
 
             LevelObjects.Add(new NonPlayerSlowDownRegion(this,
                 BoxStatic.Get(BoxType.box1by1), new Vector2(-429, -275), 20f, new Vector2(0f, 1f), 7f));

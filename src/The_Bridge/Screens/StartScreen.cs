@@ -9,15 +9,12 @@ using Microsoft.Xna.Framework.Content;
 
 using TheBridge.GameElements;
 using TheBridge.Clock;
+using TheBridge.Storage;
 using TheBridge.Effects;
 using TheBridge.Mathematics;
 using TheBridge.Levels;
 using TheBridge.Levels.Enums;
 using TheBridge.Levels.Hub;
-using TheBridge.Levels.World1_2;
-using TheBridge.Levels.World2_2;
-using TheBridge.Levels.World3_2;
-using TheBridge.Levels.World4_2;
 
 using TheBridge.Rendering;
 using TheBridge.Audio.Enums;

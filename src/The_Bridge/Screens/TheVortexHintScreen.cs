@@ -8,7 +8,6 @@ using TheBridge.GameElements;
 using TheBridge.Input;
 using TheBridge.Levels.Enums;
 using TheBridge.Levels.Hub;
-using TheBridge.Screens.World3Level27Screens;
 
 using Player = TheBridge.LevelObjects.Mechanics.Player;
 #endregion Using Statements

@@ -7,8 +7,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 
 using TheBridge.GameElements;
+using TheBridge.Clock;
 using TheBridge.Mathematics;
-using TheBridge.Scripting;
 using TheBridge.Storage;
 using TheBridge.Effects;
 using TheBridge.Input;
@@ -23,7 +23,6 @@ using TheBridge.Rendering;
 using TheBridge.Input.Enums;
 using TheBridge.Audio.Enums;
 using TheBridge.LevelObjects.Mechanics;
-using TheBridge.Logistics;
 #endregion Using Statements
 
 namespace TheBridge.Screens

@@ -7,8 +7,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 
 using TheBridge.GameElements;
+using TheBridge.Clock;
 using TheBridge.Mathematics;
-using TheBridge.Scripting;
 using TheBridge.Levels;
 using TheBridge.Levels.Enums;
 using TheBridge.Storage;

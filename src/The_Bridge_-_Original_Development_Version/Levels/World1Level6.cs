@@ -91,7 +91,7 @@ namespace TheBridge.Levels
             {
                 ball.UseBlueOverlay = true;
 
-                this.LevelObjects.Add(new GravityPlaneController(this, Vector2.UnitX * -1, GravityPlane.PlaneB));
+                this.LevelObjects.Add(new GravityPlaneController(this, Vector2.UnitX * -1, GravityPlane.PlaneB, null));
 
                 this.LevelObjects.Add(new RaindropManager(this, 0.05f, GravityPlane.PlaneB, 1.0f, true));
 
@@ -102,7 +102,7 @@ namespace TheBridge.Levels
                 this.LevelObjects.Add(chain = new Chain(this, key, BoxStatic.FromGridPosition(3.5f, 0.25f) + new Vector2(-33f, 35f)));
                 chain.vortex = vortex;
 
-                this.LevelObjects.Add(button = new Button(this, 0.0801f, new LevelActionDelegates.FieldEnablingDelegate(vortex), new Vector2(135f, 878f), 0, ImageType.ButtonFront, ImageType.ButtonBack, ImageType.ButtonMiddle, 0.88f));
+                this.LevelObjects.Add(button = new Button(this, 0.0801f, new LevelActionDelegates.ILevelActionDelegate[] { new LevelActionDelegates.FieldEnablingDelegate(vortex) }, new Vector2(135f, 878f), 0, ImageType.ButtonFront, ImageType.ButtonBack, ImageType.ButtonMiddle, 0.88f));
             }
         }
 

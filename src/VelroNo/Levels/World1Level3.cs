@@ -15,7 +15,6 @@ using TheBridge.LevelObjects;
 using TheBridge.LevelObjects.Gravity;
 using TheBridge.LevelObjects.Mechanics;
 using TheBridge.LevelObjects.Mechanics.Enums;
-using TheBridge.LevelObjects.ParticleEffects;
 using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.LevelObjects.Platforms;
 using TheBridge.LevelObjects.Platforms.Death;

@@ -3,26 +3,22 @@ using FarseerPhysics.Factories;
 using Microsoft.Xna.Framework;
 using TheBridge.LevelObjects;
 using FarseerPhysics.Dynamics;
-using TheBridge.TransitionGraphs;
 using TheBridge.Mathematics;
 using TheBridge.Mathematics.AreaRegions;
 using TheBridge.Rendering;
 using TheBridge.GameElements;
 using TheBridge.Audio.Enums;
 using TheBridge.Audio;
-using TheBridge.LevelObjects.StationaryObjects.Spikes;
 using TheBridge.LevelObjects.Mechanics;
 using TheBridge.LevelObjects.PhysicalObjects;
 using FarseerPhysics.Common;
-using TheBridge.LevelObjects.Platforms.MovingPlatforms;
 using TheBridge.LevelObjects.Platforms.Standard;
 using Microsoft.Xna.Framework.Input;
 using TheBridge.Levels.Enums;
 using TheBridge.Clock;
-using TheBridge.SaveData.Helpers;
-using TheBridge.LevelObjects.StationaryObjects.Others;
 using TheBridge.LevelObjects.SceneryObjects;
 using TheBridge.Particles;
+using static TheBridge.LevelObjects.ObjectStatic;
 
 namespace TheBridge.Levels
 {

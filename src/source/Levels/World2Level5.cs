@@ -5,22 +5,13 @@ using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using TheBridge.Cameras;
 using TheBridge.GameElements;
-using TheBridge.Inputs.GestureInput;
-using TheBridge.Inputs.RawInput;
 using TheBridge.LevelObjects;
 using TheBridge.LevelObjects.Gravity;
-using TheBridge.LevelObjects.Hazards;
-using TheBridge.LevelObjects.InteractableObjects;
 using TheBridge.LevelObjects.Mechanics;
-using TheBridge.LevelObjects.Obstacles;
-using TheBridge.LevelObjects.Particles;
 using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.LevelObjects.Platforms.Death;
-using TheBridge.LevelObjects.Platforms.GravityAffected;
 using TheBridge.LevelObjects.Platforms.Standard;
-using TheBridge.LevelObjects.Primitives;
 using TheBridge.LevelObjects.SceneryObjects;
-using TheBridge.LevelObjects.TransitionObjects;
 using TheBridge.Levels.Enums;
 using TheBridge.Levels.LevelActionDelegates;
 using TheBridge.Rendering;
@@ -29,6 +20,8 @@ namespace TheBridge.Levels
 {
     class World2Level5 : LevelBase
     {
+        const float GRID_BOX_SIZE = 60f;
+        const float DEFAULT_ZOOM_LEVEL = 720f / 1100f;
         DeathBall ball;
         Button button;
         Vector2 cameraPositionWhenButtonPressed;
@@ -48,8 +41,8 @@ namespace TheBridge.Levels
             camera.cinematics.Add(new Vector2(219, -687), 0, 2f, 1.15f);
             camera.cinematics.Add(GameWorld.EnableDarkWorlds ? new Vector2(21, 166) : new Vector2(19, 40), 0, 1.15f, GameWorld.EnableDarkWorlds ? 1.2f : 1f);
             camera.cinematics.Add(GameWorld.EnableDarkWorlds ? new Vector2(21, 166) : new Vector2(19, 40), 0, 1.15f, 1.15f);
-            camera.cinematics.Add(new Vector2(0, -350), 0, TheBridge.DEFAULT_ZOOM_LEVEL, 1.55f);
-            camera.cinematics.Add(new Vector2(0, -350), 0, TheBridge.DEFAULT_ZOOM_LEVEL, 0.01f);
+            camera.cinematics.Add(new Vector2(0, -350), 0, DEFAULT_ZOOM_LEVEL, 1.55f);
+            camera.cinematics.Add(new Vector2(0, -350), 0, DEFAULT_ZOOM_LEVEL, 0.01f);
             camera.cinematics.Run();
             
             background = new BackgroundManager(this, ImageType.BackgroundRuins);
@@ -179,10 +172,10 @@ namespace TheBridge.Levels
 
             LevelObjects.Add(new PlayerRetentionRegion(this, outer, new Vector2(19, 70), new Vector2(19, 40), 100000f, 100000f));
             PlayerRetentionRegion temp;
-            Vertices inner = new Vertices(new List<Vector2> { new Vector2(-1.25f * TheBridge.GRID_BOX_SIZE, -1.25f * TheBridge.GRID_BOX_SIZE),
-                new Vector2(1.25f * TheBridge.GRID_BOX_SIZE, -1.25f * TheBridge.GRID_BOX_SIZE), 
-                new Vector2(1.25f * TheBridge.GRID_BOX_SIZE, 1.25f * TheBridge.GRID_BOX_SIZE), 
-                new Vector2(-1.25f * TheBridge.GRID_BOX_SIZE, 1.25f * TheBridge.GRID_BOX_SIZE) });
+            Vertices inner = new Vertices(new List<Vector2> { new Vector2(-1.25f * GRID_BOX_SIZE, -1.25f * GRID_BOX_SIZE),
+                new Vector2(1.25f * GRID_BOX_SIZE, -1.25f * GRID_BOX_SIZE), 
+                new Vector2(1.25f * GRID_BOX_SIZE, 1.25f * GRID_BOX_SIZE), 
+                new Vector2(-1.25f * GRID_BOX_SIZE, 1.25f * GRID_BOX_SIZE) });
 
             LevelObjects.Add(temp = new PlayerRetentionRegion(this, inner, new Vector2(-330, -900),
                 new Vector2(-255, -835), 0, (float)System.Math.PI / 5f));
@@ -247,8 +240,8 @@ namespace TheBridge.Levels
                 for (int i = -2; i < 13; i++)
                 {
                     float theta = (float)i * MathHelper.TwoPi / (float)20;
-                    controlPlateOne.Add(new Vector2(4.1166667f * TheBridge.GRID_BOX_SIZE * (float)System.Math.Cos(theta),
-                        4.1166667f * TheBridge.GRID_BOX_SIZE * (float)System.Math.Sin(theta)));
+                    controlPlateOne.Add(new Vector2(4.1166667f * GRID_BOX_SIZE * (float)System.Math.Cos(theta),
+                        4.1166667f * GRID_BOX_SIZE * (float)System.Math.Sin(theta)));
                 }
 
                 LevelObjects.Add(new GravityPlaneController(this, new Vector2(0, 1), GravityPlane.Normal, null));
@@ -278,7 +271,7 @@ namespace TheBridge.Levels
                         button.ButtonUpForceDelta = 1500;
                         camera.Scale = MathHelper.Clamp(camera.Scale * 1.005f, 0.6546f, 2);
                         float lerpValue = MathHelper.Lerp(0f, 1f, 
-                            (camera.Scale - TheBridge.DEFAULT_ZOOM_LEVEL) / (2 - TheBridge.DEFAULT_ZOOM_LEVEL));
+                            (camera.Scale - DEFAULT_ZOOM_LEVEL) / (2 - DEFAULT_ZOOM_LEVEL));
                         camera.ForcePosition(
                             GameWorld.player.body.Position.X * lerpValue + cameraPositionWhenButtonPressed.X * (1f - lerpValue),
                             (GameWorld.player.body.Position.Y - GRID_BOX_SIZE * 2.5f) * lerpValue +

@@ -206,8 +206,8 @@ namespace TheBridge.Levels.Hub
             }
 
             this.level.LevelObjects.Add(new ShadowIgnoreTriggerRegion(level, BoxStatic.Get(BoxType.box15by15), new Vector2(1000, 850),
-                new ShadowIgnoreRegion(level, BoxStatic.Get(BoxType.box1byp5), new Vector2(1007, 223)),
-                new ShadowIgnoreRegion(level, BoxStatic.Get(BoxType.box6by3), new Vector2(764, -242))));
+                new ShadowIgnoreRegion[] { new ShadowIgnoreRegion(level, BoxStatic.Get(BoxType.box1byp5), new Vector2(1007, 223)),
+                new ShadowIgnoreRegion(level, BoxStatic.Get(BoxType.box6by3), new Vector2(764, -242)) }));
 
             #endregion
 

@@ -1415,8 +1415,6 @@ namespace BmFont
 			Load_sketchyb_7(fontFile);
 			Load_sketchyb_8(fontFile);
 			Load_sketchyb_9(fontFile);
-			Load_sketchyb_10(fontFile);
-			Load_sketchyb_11(fontFile);
 			
 			return fontFile;
 		}

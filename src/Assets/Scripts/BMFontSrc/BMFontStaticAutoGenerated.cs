@@ -896,15 +896,6 @@ namespace BmFont
 
             Load_segoethai_0(fontFile);
             Load_segoethai_1(fontFile);
-            Load_segoethai_2(fontFile);
-            Load_segoethai_3(fontFile);
-            Load_segoethai_4(fontFile);
-            Load_segoethai_5(fontFile);
-            Load_segoethai_6(fontFile);
-            Load_segoethai_7(fontFile);
-            Load_segoethai_8(fontFile);
-            Load_segoethai_9(fontFile);
-            Load_segoethai_10(fontFile);
             Load_segoethai_11(fontFile);
             Load_segoethai_12(fontFile);
             Load_segoethai_13(fontFile);

@@ -10,8 +10,6 @@ using TheBridge.Levels.Hub;
 using TheBridge.Mathematics;
 using TheBridge.Menus;
 using TheBridge.Screens;
-using TheBridge.Trigger;
-using TheBridge.UI;
 
 namespace TheBridge.GameElements
 {
@@ -390,6 +388,11 @@ namespace TheBridge.GameElements
 			}
 
 			return false;
+		}
+
+		public bool ContainsNonLevelOverMenu()
+		{
+			return this.ContainsNonLevelOverMenu(false);
 		}
 
 		public bool ContainsNonLevelOverMenu(bool countTextOverlay)

@@ -60,6 +60,16 @@ namespace TheBridge.LevelObjects.Mechanics
         public Player targetPlayer;
         #endregion
 
+        public Goal(Level level, Vector2 position,
+            float rotation, float layerDepth,
+            LevelTitle nextLevel) :
+            this(level, position, rotation, layerDepth, nextLevel, ImageType.Doorway) { }
+
+        public Goal(Level level, Vector2 position,
+            float rotation, float layerDepth,
+            LevelTitle nextLevel, ImageType imageType) :
+            this(level, position, rotation, layerDepth, nextLevel, imageType, false) { }
+
         public Goal(Level level, Vector2 position, 
             float rotation, float layerDepth,
             LevelTitle nextLevel, ImageType imageType, bool isOpen) :

@@ -2,10 +2,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using TheBridge.Audio.Enums;
 using TheBridge.Clock;
-using TheBridge.DataTypes;
 using TheBridge.GameElements;
 using TheBridge.Input.Enums;
-using TheBridge.MultiLevel;
 using TheBridge.Mathematics;
 using TheBridge.Menus;
 using TheBridge.Particles;
@@ -28,7 +26,7 @@ namespace TheBridge.Screens
             : base(true, ScreenType.GraphicsAdjustmentScreen)
         {
             MenuAction[] actions = new MenuAction[]{};
-            frameMenu = new GraphicsControlMenu(Drawer.Center * 0.5F - new Vector2(0, 120), actions, new MenuDelegates.PauseToOptionsMenuDelegate());
+            frameMenu = new GraphicsControlMenu(Drawer.Center * 0.5F - new Vector2(0, 120), actions, new Menus.MenuDelegates.PauseToOptionsMenuDelegate());
 
             particles = new TextFogParticleContainer(FogScale, .99995F, .99994F);
             particles.AddText(StringManager.GetString(Phrase.DisplaySettings), new Vector2(960, 150), Scale);

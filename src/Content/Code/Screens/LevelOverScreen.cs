@@ -3,15 +3,12 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using TheBridge.Audio.Enums;
 using TheBridge.Clock;
-using TheBridge.Extensions;
 using TheBridge.GameElements;
 using TheBridge.Input;
 using TheBridge.Input.Enums;
-using TheBridge.MultiLevel;
 using TheBridge.Mathematics;
 using TheBridge.Menus;
 using TheBridge.Particles;
-using TheBridge.PostProcessing;
 using TheBridge.Rendering;
 using TheBridge.Storage;
 

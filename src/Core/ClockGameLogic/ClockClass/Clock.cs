@@ -1,6 +1,5 @@
 using System;
 using TheBridge.LevelObjects.Gravity;
-using TheBridge.LevelObjects.Display;
 
 namespace TheBridge.Clock
 {

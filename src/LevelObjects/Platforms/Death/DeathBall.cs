@@ -57,6 +57,9 @@ namespace TheBridge.LevelObjects.Platforms.Death
 
         public Player targetPlayer;
 
+        public DeathBall(Level level, float layerDepth, Vector2 position, float rotation)
+          : this(level, layerDepth, position, rotation, GravityPlane.Normal) { }
+
         public DeathBall(Level level, float layerDepth, Vector2 position, float rotation, GravityPlane gravityPlane)
           : this(level, layerDepth, position, rotation, gravityPlane, false) { }
 

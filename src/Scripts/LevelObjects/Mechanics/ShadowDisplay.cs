@@ -10,7 +10,6 @@ using TheBridge.LevelObjects.Platforms.Standard;
 using TheBridge.Levels;
 using TheBridge.Mathematics;
 using TheBridge.Rendering;
-using TheBridge.Storage.Save;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -9,5 +9,6 @@ namespace FarseerPhysics.Dynamics
         PlaneD,
         OffsetVector,
         Null,
+        PlaneE,
     }
 }

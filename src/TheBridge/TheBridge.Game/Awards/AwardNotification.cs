@@ -105,10 +105,10 @@ namespace TheBridge.Awards
                     new Vector2((iconOrigin.X + 2500f) / 4f, (Drawer.fontBold.MeasureString(nameString) / 2f).Y + 35f - 15f),
                     Vector2.One * .9f * scale, SpriteEffects.None, 1f);
 
-                scale = StringManager.CurrentLanguageIndex == (int)LanguageId.Russian ? 0.2f : 0.215f;
+                scale = StringManager.CurrentLanguageIndex == (int)Language.Russian ? 0.2f : 0.215f;
 
                 Drawer.DrawStringBold(nameString,
-                    drawPosition + offset + new Vector2(StringManager.CurrentLanguageIndex == (int)LanguageId.Russian ? -150 : -110, 0),
+                    drawPosition + offset + new Vector2(StringManager.CurrentLanguageIndex == (int)Language.Russian ? -150 : -110, 0),
                     Color.White, 0,
                     new Vector2((iconOrigin.X + 2000f) / 4f, (Drawer.fontBold.MeasureString(descriptionString) / 2f).Y - 35f - 15f),
                     Vector2.One * .9f * scale, SpriteEffects.None, 1f);
@@ -140,10 +140,10 @@ namespace TheBridge.Awards
                     new Vector2((iconOrigin.X + 2500f) / 4f, (Drawer.fontBold.MeasureString(nameString) / 2f).Y + 35f - 15f),
                     Vector2.One * .9f * scale, SpriteEffects.None, 1f);
 
-                scale = StringManager.CurrentLanguageIndex == (int)LanguageId.Russian ? 0.2f : 0.215f;
+                scale = StringManager.CurrentLanguageIndex == (int)Language.Russian ? 0.2f : 0.215f;
 
                 Drawer.DrawStringBold(descriptionString,
-                    drawPosition + offset + new Vector2(StringManager.CurrentLanguageIndex == (int)LanguageId.Russian ? -150 : -110, 0),
+                    drawPosition + offset + new Vector2(StringManager.CurrentLanguageIndex == (int)Language.Russian ? -150 : -110, 0),
                     color * globalTransparency, 0,
                     new Vector2((iconOrigin.X + 2000f) / 4f, (Drawer.font.MeasureString(descriptionString) / 2f).Y - 35f - 15f),
                     Vector2.One * .9f * scale, SpriteEffects.None, 1f);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using TheBridge.GameElements;
-using TheBridge.LevelObjects.Backgrounds;
 using TheBridge.LevelObjects.Mechanics;
 using TheBridge.LevelObjects.Mechanics.Enums;
 using TheBridge.Mathematics;
@@ -67,8 +66,9 @@ namespace TheBridge.Cameras
             get { return IsDone() ? 1 : movements[currentIndex].Scale.Value; }
         }
 
-        public void Add(Vector2 position, float rotation, float scale, float durationFromPrevious)
+        public void Add(Vector2 position, float rotation, float scale, float velScale = 0)
         {
+            float durationFromPrevious = velScale;
             if (movements.Count == 0)
             {
                 camera.Position.X = position.X;

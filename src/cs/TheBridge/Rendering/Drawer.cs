@@ -120,18 +120,18 @@ namespace TheBridge.Rendering
             }
             switch (StringManager.CurrentLanguageIndex)
             {
-                case (int)StringManager.Language.Arabic:
+                case (int)Language.Arabic:
                     return 1;
-                case (int)StringManager.Language.Japanese:
+                case (int)Language.Japanese:
                     return 2;
-                case (int)StringManager.Language.Korean:
+                case (int)Language.Korean:
                     return 3;
-                case (int)StringManager.Language.Russian:
-                case (int)StringManager.Language.Ukrainian:
+                case (int)Language.Russian:
+                case (int)Language.Ukrainian:
                     return 4;
-                case (int)StringManager.Language.SimplifiedChinese:
+                case (int)Language.SimplifiedChinese:
                     return 5;
-                case (int)StringManager.Language.Thai:
+                case (int)Language.Thai:
                     return 6;
                 default:
                     return 7;

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using TheBridge.GameElements;
-using TheBridge.GameElements.Campaign.WorldsWorld;
 using TheBridge.Input.Enums;
 using TheBridge.Menus.MenuDelegates;
 

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.Levels;
-using XELibrary;
 
 namespace TheBridge.Clock
 {

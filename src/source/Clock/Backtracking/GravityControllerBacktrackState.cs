@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using TheBridge.LevelObjects.PhysicalObjects;
-using XELibrary;
 using TheBridge.LevelObjects.Mechanics;
 using TheBridge.LevelObjects.Gravity;
 

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.Rendering;
-using XELibrary;
 
 namespace TheBridge.Clock
 {

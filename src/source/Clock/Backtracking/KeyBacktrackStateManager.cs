@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using TheBridge.LevelObjects.PhysicalObjects;
-using XELibrary;
 using TheBridge.LevelObjects.Gravity;
 
 namespace TheBridge.Clock

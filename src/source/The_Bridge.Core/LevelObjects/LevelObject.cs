@@ -1,4 +1,3 @@
-using TheBridge.Collision;
 using TheBridge.Levels;
 using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.Mathematics;

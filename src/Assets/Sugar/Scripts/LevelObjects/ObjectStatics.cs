@@ -14,7 +14,7 @@ namespace TheBridge.LevelObjects {
         #region Object Loader
 
         public static void ObjectLoader() {
-            verts = new Vertices[840];
+            verts = new Vertices[Enum.GetValues(typeof(ImageType)).Length];
 
             Load1(verts);
             Load2(verts);

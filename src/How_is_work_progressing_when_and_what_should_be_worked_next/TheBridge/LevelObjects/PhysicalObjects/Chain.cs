@@ -14,7 +14,6 @@ using TheBridge.Levels.Hub;
 using TheBridge.Mathematics;
 using TheBridge.Rendering;
 using TheBridge.Clock;
-using TheBridge.Misc;
 
 namespace TheBridge.LevelObjects.PhysicalObjects
 {

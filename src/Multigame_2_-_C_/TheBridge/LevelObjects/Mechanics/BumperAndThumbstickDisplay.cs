@@ -6,7 +6,6 @@ using TheBridge.Input;
 using TheBridge.Input.Enums;
 using TheBridge.Levels.Enums;
 using TheBridge.Levels.Hub;
-using TheBridge.Levels.Menu;
 using TheBridge.LevelObjects.Mechanics.Enums;
 using TheBridge.Mathematics;
 using TheBridge.Rendering;

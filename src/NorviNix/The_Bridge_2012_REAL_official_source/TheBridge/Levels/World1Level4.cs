@@ -15,7 +15,6 @@ using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.LevelObjects.Platforms.Death;
 using TheBridge.LevelObjects.Platforms.Standard;
 using TheBridge.LevelObjects.SceneryObjects;
-using TheBridge.LevelObjects.Signs;
 using TheBridge.Levels.Enums;
 using TheBridge.Mathematics.AreaRegions;
 using TheBridge.Rendering;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using FarseerPhysics;
 using FarseerPhysics.Common;
-using FarseerPhysics.Common.PolygonManipulation;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using TheBridge.Cameras;
@@ -9,20 +8,17 @@ using TheBridge.Levels.Enums;
 using TheBridge.LevelObjects;
 using TheBridge.LevelObjects.Mechanics;
 using TheBridge.LevelObjects.PhysicalObjects;
-using TheBridge.LevelObjects.Misc;
 using TheBridge.Rendering;
 using TheBridge.LevelObjects.Platforms.Standard;
 using TheBridge.LevelObjects.Platforms.Death;
 using TheBridge.GameElements;
 using FarseerPhysics.Common.Decomposition;
-using TheBridge.GameElements.Input;
 using TheBridge.Clock;
 using Microsoft.Xna.Framework.Graphics;
 using TheBridge.Screens;
 using TheBridge.LevelObjects.Mechanics.Enums;
 using TheBridge.LevelObjects.SceneryObjects;
 using FarseerPhysics.Factories;
-using TheBridge.Dialogue;
 using TheBridge.LevelObjects.Gravity;
 
 namespace TheBridge.Levels
@@ -100,14 +96,14 @@ namespace TheBridge.Levels
 			if (!GameWorld.EnableDarkWorlds)
 			{
 				this.DynamicBodies.Add(
-				keyRight = new Key(this, 0.501f, goal, new Vector2(1593.683f, 1011.292f), -7.690248f, GravityPlane.Normal,  drawBack: false, raised: false, drawMiddle: true)); 
+				keyRight = new Key(this, 0.501f, goal, new Vector2(1593.683f, 1011.292f), -7.690248f, GravityPlane.Normal, false, false, true)); 
 				keyRight.drawOffset = Vector2.Zero;
 				for (int i = 0; i < keyRight.body.FixtureList.Count; i++)
 				{
 					keyRight.body.FixtureList[i].Friction = 0.15f;
 				}
 				this.DynamicBodies.Add(
-				keyLeft = new Key(this, 0.502f, goal, new Vector2(701.7013f, 912.7318f), -1.3860294f, GravityPlane.Normal, drawBack: false, raised: false, drawMiddle: true));
+				keyLeft = new Key(this, 0.502f, goal, new Vector2(701.7013f, 912.7318f), -1.3860294f, GravityPlane.Normal, false, false, true));
 				keyLeft.drawOffset = Vector2.Zero;
 				for (int i = 0; i < keyLeft.body.FixtureList.Count; i++)
 				{
@@ -120,7 +116,7 @@ namespace TheBridge.Levels
 					ballRight = new DeathBall(this, 0.51f, new Vector2(1246.948f, 1295), -0.2797887f, GravityPlane.Normal, false, false));
 				ballRight.drawOffset = Vector2.Zero;
 				this.DynamicBodies.Add(
-					ballTop = new DeathBall(this, 0.52f, new Vector2(727.0763f, 782.3973f), -0.2797887f, GravityPlane.Normal, false, false, debris: 0.41f));
+					ballTop = new DeathBall(this, 0.52f, new Vector2(727.0763f, 782.3973f), -0.2797887f, GravityPlane.Normal, false, false));
 				ballTop.drawOffset = Vector2.Zero;
 				Button but;
 				this.LevelObjects.Add(

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using TheBridge.Audio;
 using TheBridge.Clock;
-using TheBridge.Generics;
 using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.LevelObjects.Platforms.Death;
 using TheBridge.Levels;

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using TheBridge.Cameras;
 using TheBridge.Clock;
 using TheBridge.GameElements;
-using TheBridge.GameStates;
 using TheBridge.Levels.Enums;
 using TheBridge.LevelObjects;
 using TheBridge.LevelObjects.Gravity;

@@ -4,12 +4,9 @@ using System.Collections.Generic;
 using TheBridge.Audio.Enums;
 using TheBridge.Clock;
 using TheBridge.GameElements;
-using TheBridge.LevelObjects.Interfaces;
 using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.Levels;
 using TheBridge.Mathematics.AreaRegions;
-using TheBridge.Mathematics.Extensions;
-using TheBridge.Mathematics.Interpolation;
 using TheBridge.Rendering;
 
 using Microsoft.Xna.Framework;

@@ -6,7 +6,6 @@ using FarseerPhysics.Collision;
 using FarseerPhysics.Collision.Shapes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using TheBridge.AreaRegions;
 using TheBridge.Audio;
 using TheBridge.Backgrounds;
 using TheBridge.Cameras;
@@ -529,7 +528,7 @@ namespace TheBridge.Levels.Hub
                     {
                         LoadMusicThread();
 
-                    }); // Load music
+                    }, false); // Load music
                 hasPlayedMusic = true;
             }
 
@@ -736,7 +735,7 @@ namespace TheBridge.Levels.Hub
                         if (GameWorld.player.body.Position.Y <= 3310 &&
                             GameClock.DTNow >= nextTreeRustleNoise)
                         {
-                            var soundPlayResult = GameWorld.audioManager.PlaySound(true, Audio.Enums.SoundType.TreeRustle, 0.8f, -0.25f);
+                            var soundPlayResult = GameWorld.audioManager.PlaySound(true, Audio.Enums.SoundType.TreeRustle, 0.8f, -0.25f, 0f);
                             if (soundPlayResult != null &&
                                 soundPlayResult.Value.SoundEffect != null)
                                 nextTreeRustleNoise = GameClock.DTNow + (long)(soundPlayResult.Value.SoundEffect.Duration.Ticks * 0.9f);
@@ -918,7 +917,7 @@ namespace TheBridge.Levels.Hub
             treeActivationArea.Add(new CircleArea(new Vector2(-3255, 117) + treeActivationPos, 110));
             treeActivationArea.Add(new CircleArea(new Vector2(-2850, 200) + treeActivationPos, 70));
             treeActivationArea.Add(new RectangleArea(-3350 + treeActivationPos.X, 100 + treeActivationPos.Y, 500, 100));
-            hubWorld.LevelObjects.Add(appleTree = new AppleTree(hubWorld, 0.1511f, ImageType.Tree2TopColor, ImageType.Tree2BaseColor, new Vector2(1450, 3280) + treeDrawOffset, 12000000, treeActivationArea));
+            hubWorld.LevelObjects.Add(appleTree = new AppleTree(hubWorld, 0.1511f, ImageType.Tree2TopColor, ImageType.Tree2BaseColor, new Vector2(1450, 3280) + treeDrawOffset, 12000000, treeActivationArea, false));
             hubWorld.LevelObjects.Add(new SingleImageScenery(hubWorld, 0.9f, ImageType.Tree2LeafCoverColor, new Vector2(1450, 3280) + treeDrawOffset, 0, 0.5f));
 
             fakeTreeTop = new SingleImageScenery(hubWorld, 0.3001f, ImageType.Tree2TopColor, new Vector2(-1990, 3178) + treeDrawOffset, 0, 0.5f);

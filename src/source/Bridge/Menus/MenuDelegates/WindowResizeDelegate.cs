@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using TheBridge.Clock;
 using TheBridge.GameElements;
 using TheBridge.Rendering;
-using TheBridge.Serialization;
 
 namespace TheBridge.Menus.MenuDelegates
 {

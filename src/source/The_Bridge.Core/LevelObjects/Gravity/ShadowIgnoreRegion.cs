@@ -7,7 +7,6 @@ using TheBridge.Levels;
 using TheBridge.Mathematics;
 using TheBridge.Rendering;
 using TheBridge.LevelObjects.PhysicalObjects;
-using TheBridge.LevelObjects.Platforms.MovingPlatforms;
 
 namespace TheBridge.LevelObjects.Gravity
 {

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using TheBridge.Audio;
 using TheBridge.Audio.Enums;
-using TheBridge.Backup;
 using TheBridge.Clock;
 using TheBridge.Effects;
 using TheBridge.LevelObjects.Gravity;
@@ -18,9 +17,6 @@ using TheBridge.Levels;
 using TheBridge.Levels.Hub;
 using TheBridge.LevelObjects.Mechanics.Enums;
 using TheBridge.LevelObjects.PhysicalObjects;
-using TheBridge.LevelObjects.Platforms.Doorways;
-using TheBridge.LevelObjects.Platforms.MovingPlatforms;
-using TheBridge.LevelObjects.Shared;
 using TheBridge.Mathematics;
 using TheBridge.Rendering;
 using FarseerPhysics.Collision;
@@ -129,6 +125,11 @@ namespace TheBridge.LevelObjects.Gravity
         public float radius;
         public float radiusSquared;
         float smoothSoundVolumeMultiplier;
+
+        public Vortex(Level level, Vector2 center, float radius)
+            : this(level, center, radius, true)
+        {
+        }
 
         public Vortex(Level level, Vector2 center, float radius, bool isOn)
             : this(level, center, radius, isOn, true)

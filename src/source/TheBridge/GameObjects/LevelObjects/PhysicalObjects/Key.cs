@@ -54,6 +54,11 @@ namespace TheBridge.LevelObjects.PhysicalObjects
         private readonly float initialRotation;
         private readonly float initialLayerDepth;
 
+        public Key(Level level, float layerDepth, Goal goal, Vector2 position, float rotation, GravityPlane gravityPlane) :
+            this(level, layerDepth, goal, position, rotation, gravityPlane, false)
+        {
+        }
+
         public Key(Level level, float layerDepth, Goal goal, Vector2 position, float rotation, GravityPlane gravityPlane, bool inverted) :
             this(level, layerDepth, goal, position, rotation, gravityPlane, inverted, false)
         {

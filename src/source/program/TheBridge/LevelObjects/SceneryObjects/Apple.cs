@@ -54,7 +54,7 @@ namespace TheBridge.LevelObjects.SceneryObjects
             Vector2 forcedOrigin,
             bool isAppleThatFallsOnHead) : base(level,
             layerDepth - layerDepthOffset, GravityPlane.Normal, null, 18, 9, 9, 1, Vector2.Zero,
-            new GenericDBBacktrackStateManager(60, StateType.Apple), 0)
+            new GenericDBBacktrackStateManager(60, 0), 0)
         {
             (previousStates as GenericDBBacktrackStateManager).dynamicBody = this;
 
@@ -81,7 +81,7 @@ namespace TheBridge.LevelObjects.SceneryObjects
         public void Drop()
         {
             body.Enabled = true;
-            level.camera.PlaySpatialSound(calledFromHub: false, body.Position, SoundType.AppleSnap, 1,
+            level.camera.PlaySpatialSound(false, body.Position, SoundType.AppleSnap, 1,
                 -0.15f - 0.15f * (float)level.random.NextDouble());
         }
 
@@ -138,7 +138,7 @@ namespace TheBridge.LevelObjects.SceneryObjects
                     {
                         var dif_f = MathHelper.Clamp((Math.Abs(dif) - 200) / 250, 0, 1);
 
-                        level.camera.PlaySpatialSound(calledFromHub: false, body.Position,
+                        level.camera.PlaySpatialSound(false, body.Position,
                             SoundType.AppleFall, dif_f,
                             -0.15f - 0.15f * (float)level.random.NextDouble());
                     }

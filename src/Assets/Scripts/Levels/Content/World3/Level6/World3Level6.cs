@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using FarseerPhysics;
 using FarseerPhysics.Common;
-using FarseerPhysics.DebugView;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Dynamics.Contacts;
 using FarseerPhysics.Dynamics.Joints;
