@@ -14,6 +14,7 @@ using TheBridge.LevelObjects;
 using TheBridge.LevelObjects.Mechanics;
 using TheBridge.Levels;
 using TheBridge.Levels.Enums;
+using TheBridge.Levels.Hub;
 using TheBridge.Mathematics;
 using TheBridge.Rendering;
 using TheBridge.Screens;
@@ -166,6 +167,7 @@ namespace TheBridge.GameElements
             TimeBacktracker.Update();
             screens.Update();
             LevelManager.Update();
+            HubContentManager.Update();
             TextOverlayManager.Update();
             AwardManager.Update();
             EffectManager.Update();

@@ -45,7 +45,7 @@ namespace TheBridge.Rendering
                 return SingleImages[i];
             }
 
-            int sheet = (int)Sprites[i][frame].SpriteSheet;
+            int sheet = (int)Sprites[i][frame % Sprites[i].Length].SpriteSheet;
             if (SpriteSheetImages[sheet] == null || SpriteSheetImages[sheet].IsDisposed)
                 SpriteSheetImages[sheet] = GameWorld.LevelContent.Load<Texture2D>(NonSharedInfo[sheet].FilePath);
             return SpriteSheetImages[sheet];
@@ -56,13 +56,14 @@ namespace TheBridge.Rendering
             return GetOrigin(image, 0);
         }
 
+        // Frames count on past the last one and wrap around to the first.
         // A frame is cut out of its full animation cell; its offset moves the cell's origin onto the cut-out.
         public static Vector2 GetOrigin(ImageType image, int frame)
         {
             int i = (int)image;
             if (Sprites[i] == null)
                 return Origins[i];
-            return Origins[i] + Sprites[i][frame].OriginOfffset;
+            return Origins[i] + Sprites[i][frame % Sprites[i].Length].OriginOfffset;
         }
 
         // The same point of the picture when it is drawn with SpriteEffects.FlipHorizontally.
@@ -79,12 +80,13 @@ namespace TheBridge.Rendering
             return GetClipRectangle(image, 0);
         }
 
+        // A single image is clipped to the whole picture.
         public static Rectangle? GetClipRectangle(ImageType image, int frame)
         {
             SpriteData[] frames = Sprites[(int)image];
             if (frames == null)
-                return null;
-            return frames[frame].Rectangle;
+                return Get(image).Bounds;
+            return frames[frame % frames.Length].Rectangle;
         }
 
         public static int GetFrames(ImageType image)

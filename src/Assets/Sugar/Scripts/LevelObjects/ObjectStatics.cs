@@ -24,6 +24,7 @@ namespace TheBridge.LevelObjects {
             Load6(verts);
             Load7(verts);
             Load8(verts);
+            Load9(verts);
         }
 
         private static void Load1(Vertices[] verts) {
@@ -301,11 +302,105 @@ namespace TheBridge.LevelObjects {
             });
         }
 
+        private static void Load9(Vertices[] verts) {
+            // the pieces of the 178 grid, centred on their grid position
+            verts[(int) ImageType.Platform_178_178_HorzCollide] = verts[(int) ImageType.Box178x178];
+            verts[(int) ImageType.Platform_178_178_HorzCollide_Cut] = verts[(int) ImageType.Box178x178];
+            verts[(int) ImageType.Platform_178_178_VertCollide] = verts[(int) ImageType.Box178x178];
+            verts[(int) ImageType.Platform_178_178_VertCollide_Cut] = verts[(int) ImageType.Box178x178];
+            verts[(int) ImageType.BlockCollide] = verts[(int) ImageType.Box178x178];
+            verts[(int) ImageType.spline178_collide] = MakeBox(178, 712);
+            verts[(int) ImageType.spline178_4_collide] = verts[(int) ImageType.spline178_collide];
+            verts[(int) ImageType.spline178_2_collide] = MakeBox(712, 178);
+            verts[(int) ImageType.spline178_3_collide] = verts[(int) ImageType.spline178_2_collide];
+            verts[(int) ImageType.Platform_400_20_Collide] = MakeBox(400, 20);
+            verts[(int) ImageType.Platform_170_20_Collide] = MakeBox(170, 20);
+            verts[(int) ImageType.PlatformHorzCollide] = MakeBox(360, 20);
+            verts[(int) ImageType.PlatformHorzCust1Collide] = verts[(int) ImageType.PlatformHorzCollide];
+            verts[(int) ImageType.PlatformVertCollide] = MakeBox(20, 360);
+            verts[(int) ImageType.PlatformVertShortCollide] = MakeBox(20, 180);
+            verts[(int) ImageType.PlatformVertLongCollide] = MakeBox(20, 720);
+
+            // blocks: as wide as a bar, as long as twice the Block's length
+            verts[(int) ImageType.W1L2BlockCollide] = MakeBox(20, 490);
+            verts[(int) ImageType.BasementBlockBackground] = MakeBox(20, 216);
+            verts[(int) ImageType.W4LDBlockCollide] = MakeBox(20, 564);
+
+            // quarter discs filling a cell on the side of QuarterCircle1..4 (top right, bottom right, bottom left, top left)
+            ImageType[] quarters = {ImageType.quarterCircle178_collide, ImageType.quarterCircle178_2_collide, ImageType.quarterCircle178_3_collide, ImageType.quarterCircle178_4_collide};
+            ImageType[] squareQuarters = {ImageType.quarterSqCircle_collide, ImageType.quarterSqCircle_2_collide, ImageType.quarterSqCircle_3_collide, ImageType.quarterSqCircle_4_collide};
+            for (int i = 0; i < 4; i++) {
+                float offset = (float) Math.PI * ((4 - i) % 4) / 2;
+                float mid = offset + (float) Math.PI / 4;
+                verts[(int) quarters[i]] = MakeSector(-125.865f * new Vector2((float) Math.Cos(mid), -(float) Math.Sin(mid)), offset, (float) Math.PI / 2, 178);
+                verts[(int) squareQuarters[i]] = verts[(int) quarters[i]];
+            }
+
+            // half discs and three quarter half discs across a cell, on the side of TubeHalfCircle1/2 and SplineP75_1/2
+            verts[(int) ImageType.halfCircle178_collide] = MakeSector(Vector2.Zero, (float) Math.PI, (float) Math.PI, 89);
+            verts[(int) ImageType.halfCircle178_2_collide] = MakeSector(Vector2.Zero, (float) Math.PI / 2, (float) Math.PI, 89);
+            verts[(int) ImageType.semip75_178_collide] = MakeSector(Vector2.Zero, (float) Math.PI * 3 / 2, (float) Math.PI * 3 / 4, 89);
+            verts[(int) ImageType.semip75_178_2_collide] = MakeSector(Vector2.Zero, 0, (float) Math.PI * 3 / 4, 89);
+
+            verts[(int) ImageType.BlockCircleCollide] = RotationHelper.GetCircle(89, 12);
+            verts[(int) ImageType.DeathBallOverlay] = RotationHelper.GetCircle(49.3f, 12);
+            verts[(int) ImageType.HalfLoopCollide] = MakeHalfLoop();
+
+            // the hub's ground: each piece reaches halfway to its neighbours, its top 60 above its position
+            ImageType[] grounds = {ImageType.HubWorldGround1, ImageType.HubWorldGround2, ImageType.HubWorldGround3, ImageType.HubWorldGround4,
+                ImageType.HubWorldGround5, ImageType.HubWorldGround6, ImageType.HubWorldGround7, ImageType.HubWorldGround8};
+            float[] groundWidths = {930, 915, 863, 793, 727, 608, 580, 191};
+            for (int i = 0; i < grounds.Length; i++) {
+                verts[(int) grounds[i]] = MakeBox(groundWidths[i], 120);
+            }
+
+            // outlines traced from art that is not here: the frame of the image
+            ImageType[] framed = {ImageType.Loop1Collide, ImageType.Loop2Collide, ImageType.PillarShortCollide, ImageType.W1L1PillarRightTopCollide,
+                ImageType.FullLoopCollide, ImageType.FullLoopSmallCollide, ImageType.W1L7Custom1Collide, ImageType.W1L7Custom2Collide,
+                ImageType.W2L3Custom1Collide, ImageType.W2L5LoopCollide, ImageType.W2L5TopCollide, ImageType.W2L5RightCollide, ImageType.HouseForeground,
+                ImageType.W1L5Background2, ImageType.W2L7Background1, ImageType.W4L1Background1, ImageType.W4L6GlobalBackground,
+                ImageType.W4L6MiddleBackground, ImageType.W4LABackground1};
+            for (int i = 0; i < framed.Length; i++) {
+                Microsoft.Xna.Framework.Graphics.Texture2D image = TextureStatic.Get(framed[i]);
+                verts[(int) framed[i]] = MakeBox(image.Width, image.Height);
+            }
+        }
+
+        private static Vertices MakeBox(float width, float height) {
+            return new Vertices(new Vector2[] {new Vector2(-width / 2, -height / 2), new Vector2(width / 2, -height / 2), new Vector2(width / 2, height / 2), new Vector2(-width / 2, height / 2)});
+        }
+
         public static Vertices GetVertices(ImageType imageType) { return verts[(int) imageType]; }
 
         #endregion
 
         #region Curves
+
+        // A disc sector; off-centre outlines are moved by the perspective offset that Platform takes off them.
+        private static Vertices MakeSector(Vector2 center, float offsetRadians, float totalRadians, float radius) {
+            List<Vector2> points = new List<Vector2>();
+
+            points.Add(center);
+            MakeCurve(points, center, offsetRadians, totalRadians, radius, DefaultCurveResolution, false);
+
+            Vertices p = new Vertices(points.ToArray());
+            Vector2 v = PerspectiveFinder.GetOffsetVector();
+            p.Translate(ref v);
+            return p;
+        }
+
+        // The right half of a ring in the half scale coordinates of its 900 by 1800 image, whose middle is the level's origin for it.
+        private static Vertices MakeHalfLoop() {
+            List<Vector2> points = new List<Vector2>();
+
+            MakeCurve(points, new Vector2(0, 450), (float) Math.PI * 3 / 2, (float) Math.PI, 400, DefaultCurveResolution, true); // inner
+            MakeCurve(points, new Vector2(0, 450), (float) Math.PI * 3 / 2, (float) Math.PI, 450, 60, false); // outer
+
+            Vertices p = new Vertices(points.ToArray());
+            Vector2 v = PerspectiveFinder.GetOffsetVector();
+            p.Translate(ref v);
+            return p;
+        }
 
         private static void MakeCurve(List<Vector2> points, Vector2 center, float offsetRadians, float totalRadians, float radius, int resolution, bool ccw) {
             for (int i = 0; i <= resolution; i++) {
