@@ -433,7 +433,7 @@ namespace TheBridge.Rendering
         static float postDepth;
         public static void PostDraw()
         {
-            postDepth = 1f;
+            postDepth = 0f;
             renderTargetIndex = 0;
             MostRecentEffect = null;
             while (EffectManager.Effects.Count > 0 && renderTargetIndex < renderTarget.Length)
