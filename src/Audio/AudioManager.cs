@@ -221,6 +221,7 @@ namespace TheBridge.Audio
         public void FadeSong(float targetVolume, float seconds)
         {
             PauseMusicVolumeBackup = MusicVolumeMultiplier;
+            musicVolumeTransition.Value = MusicVolumeMultiplier;
             musicVolumeTransition.GoTo(targetVolume, seconds, true, TransitionType.Cubic);
         }
 
@@ -446,14 +447,13 @@ namespace TheBridge.Audio
             // fade transition
             if (musicVolumeTransition.IsTransitioning)
             {
+                musicVolumeTransition.Update();
                 MusicVolumeMultiplier = musicVolumeTransition.Value;
             }
             else if (MusicVolumeMultiplier != 0)
             {
                 PauseMusicVolumeBackup = MusicVolumeMultiplier;
             }
-
-            musicVolumeTransition.Update();
 
             #endregion Music Volume
 

@@ -10,6 +10,7 @@ using TheBridge.Cameras;
 using TheBridge.Clock;
 using TheBridge.Effects;
 using TheBridge.Input;
+using TheBridge.Input.Enums;
 using TheBridge.LevelObjects;
 using TheBridge.LevelObjects.Mechanics;
 using TheBridge.Levels;
@@ -164,6 +165,10 @@ namespace TheBridge.GameElements
 
             GameClock.Update();
             controller.Update();
+            if (controller.ContainsAsBool(ActionType.Pause))
+            {
+                screens.Pause();
+            }
             TimeBacktracker.Update();
             screens.Update();
             LevelManager.Update();

@@ -223,6 +223,8 @@ namespace TheBridge.Levels
                     return new World4Hub(false);
                 case LevelTitle.World4HubDone:
                     return new World4Hub(true);
+                case LevelTitle.TrialOverHallway:
+                    return new TrialOverHallway();
                 default:
                     return null;
             }
@@ -498,21 +500,21 @@ namespace TheBridge.Levels
         {
             if (PreviousLevelForAchievementMonitoring == LevelTitle.World2Level2 &&
                 !Level.HasEverRotated &&
-                !AwardManager.Awards[(int)AwardType.Refrainer].hasWonAward)
+                !AwardManager.Awards[(int)AwardType.Refrainer - 1].hasWonAward)
             {
                 awardToWin = AwardType.Refrainer;
             }
 
             if (PreviousLevelForAchievementMonitoring == LevelTitle.World3Level3 &&
                 GravityInverterRegion.Inversions <= 2 &&
-                !AwardManager.Awards[(int)AwardType.AftermathInverter].hasWonAward)
+                !AwardManager.Awards[(int)AwardType.AftermathInverter - 1].hasWonAward)
             {
                 awardToWin = AwardType.AftermathInverter;
             }
 
             if (PreviousLevelForAchievementMonitoring == LevelTitle.World1Level2 &&
                 !World1Level2.HasMadeNoise &&
-                !AwardManager.Awards[(int)AwardType.Whisperer].hasWonAward)
+                !AwardManager.Awards[(int)AwardType.Whisperer - 1].hasWonAward)
             {
                 awardToWin = AwardType.Whisperer;
             }
@@ -520,13 +522,13 @@ namespace TheBridge.Levels
             if (PreviousLevelForAchievementMonitoring == LevelTitle.World3Level6 &&
                 GameWorld.EnableDarkWorlds &&
                 GravityInverterRegion.Inversions <= 5 &&
-                !AwardManager.Awards[(int)AwardType.GardenInverter].hasWonAward)
+                !AwardManager.Awards[(int)AwardType.GardenInverter - 1].hasWonAward)
             {
                 awardToWin = AwardType.GardenInverter;
             }
 
             if (PreviousLevelForAchievementMonitoring == LevelTitle.World3Level2 && GameClock.BacktrackTimeAtLastReset <= 600000000 &&
-                !AwardManager.Awards[(int)AwardType.Runner].hasWonAward)
+                !AwardManager.Awards[(int)AwardType.Runner - 1].hasWonAward)
             {
                 awardToWin = AwardType.Runner;
             }
@@ -534,13 +536,13 @@ namespace TheBridge.Levels
             if (PreviousLevelForAchievementMonitoring == LevelTitle.World3Level5 &&
                 !GameWorld.EnableDarkWorlds &&
                 GravityInverterRegion.Inversions <= 3 &&
-                !AwardManager.Awards[(int)AwardType.CorridorInverter].hasWonAward)
+                !AwardManager.Awards[(int)AwardType.CorridorInverter - 1].hasWonAward)
             {
                 awardToWin = AwardType.CorridorInverter;
             }
 
             if (PreviousLevelForAchievementMonitoring == LevelTitle.World4Level5 && !Level.HasEverWalked &&
-                !AwardManager.Awards[(int)AwardType.Slider].hasWonAward)
+                !AwardManager.Awards[(int)AwardType.Slider - 1].hasWonAward)
             {
                 awardToWin = AwardType.Slider;
             }
@@ -718,7 +720,7 @@ namespace TheBridge.Levels
                 UnlockVisionaryAchievement = false;
             }
 
-            if (AwardManager.Awards[(int)AwardType.GameComplete].hasWonAward)
+            if (AwardManager.Awards[(int)AwardType.Visionary - 1].hasWonAward)
             {
                 shouldDoSave |= AwardManager.WinAward(AwardType.Heretic);
                 shouldDoSave |= AwardManager.WinAward(AwardType.Outcast);

@@ -33,7 +33,16 @@ namespace TheBridge.Tests
 
         internal void Step()
         {
-            Game.RunOneFrame();
+            try
+            {
+                Game.RunOneFrame();
+            }
+            catch
+            {
+                // a frame that failed while drawing leaves the sprite batch open: close it so the next test can draw
+                try { GameWorld.spriteBatch.End(); } catch (InvalidOperationException) { }
+                throw;
+            }
             RunGraphicsWork.Invoke(null, null);
         }
 

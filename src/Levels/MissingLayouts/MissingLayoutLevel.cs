@@ -19,6 +19,8 @@ namespace TheBridge.Levels
             : base(levelTitle, 0.0055f, Vector2.UnitY)
         {
             camera = new GameCamera(BoxStatic.FromGridPosition(2.5f, 1.5f), 712);
+            camera.cinematics.Add(BoxStatic.FromGridPosition(4.5f, 1.5f), 0, 1.5f, 0);
+            camera.cinematics.Add(BoxStatic.FromGridPosition(2.5f, 1.5f), 0, 1, 1);
             camera.cinematics.Run();
 
             background = new BackgroundManager(this, backgroundImage);

@@ -159,6 +159,7 @@ namespace TheBridge.Clock
 
         public static void Update()
         {
+            if (!HasInitiallized) Reset();
             SetLastCinematicsTime();
 
             if (IsActive())

@@ -52,6 +52,7 @@ namespace TheBridge.Awards
             if (GameWorld.IsInTrialMode) return false;
 
             bool newAwardWon = false;
+            if (Awards[(int) awardType - 1].hasWonAward) return newAwardWon;
             if (UnityEngine.Social.Active.localUser.authenticated)
             {
                 UnityEngine.Social.ReportProgress(GetAndroidTVAchievementID(awardType), 100.0f, success => { });
@@ -63,6 +64,7 @@ namespace TheBridge.Awards
             GameWorld.gameSaver.WriteCustom(GameWorld.GameTitle, LevelTimesManager.ToString());
             GameWorld.DoAndroidCloudSave = true;
 
+            alertQueue.Enqueue(awardType);
             newAwardWon = true;
 
             return newAwardWon;

@@ -45,6 +45,7 @@ namespace TheBridge.LevelObjects.Gravity
         public List<VeilOrbTransitioner> orbTransitioners;
         private bool postReset;
         public GravityControllerBacktrackStateManager previousStates;
+        public VeilEffectBacktrackStateManager previousEffectStates;
         public bool previouslyContainsPlayer;
 
         #endregion
@@ -75,6 +76,7 @@ namespace TheBridge.LevelObjects.Gravity
             }
 
             effect = new NegativeRegionEffect(level is HubWorld);
+            previousEffectStates = new VeilEffectBacktrackStateManager(effect);
             EffectManager.EffectBank.Add(effect);
         }
 
@@ -92,6 +94,7 @@ namespace TheBridge.LevelObjects.Gravity
             postReset = true;
             nextSoundPlayTime = GameClock.Now + 10000000L;
             previousStates.Clear();
+            previousEffectStates.Clear();
 
 
             for (int i = 0; i < orbTransitioners.Count; i++)
@@ -118,10 +121,12 @@ namespace TheBridge.LevelObjects.Gravity
                 if (!TimeBacktracker.IsActive())
                 {
                     previousStates.Push();
+                    previousEffectStates.Push();
                 }
                 else
                 {
                     previousStates.PopAndSet();
+                    previousEffectStates.PopAndSet();
                 }
             }
             if (postReset)

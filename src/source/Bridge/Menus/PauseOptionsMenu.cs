@@ -22,6 +22,7 @@ namespace TheBridge.Menus
                 Add(new RumbleControlMenuEntry(Vector2.Zero));
             if(PCIntegrator.HasEverTilted)
                 Add(new TiltControlMenuEntry(Vector2.Zero));
+            Add(new MenuEntry(StringManager.GetString(Phrase.DisplaySettings), new[]{new MenuAction(ActionType.Select, new GraphicsAdjustmentLaunchDelegate())}, Vector2.Zero));
             Add(new MenuEntry(StringManager.GetString(Phrase.Controls), new[]{new MenuAction(ActionType.Select, new ControllerInfoLaunchDelegate())}, Vector2.Zero));
             Add(new LanguageControlMenuEntry(Vector2.Zero));
             Add(new MenuEntry(StringManager.GetString(Phrase.GoBack), new[]{new MenuAction(ActionType.Select, exitingDelegate)}, Vector2.Zero));

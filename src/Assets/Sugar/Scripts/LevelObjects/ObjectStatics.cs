@@ -359,7 +359,7 @@ namespace TheBridge.LevelObjects {
                 ImageType.FullLoopCollide, ImageType.FullLoopSmallCollide, ImageType.W1L7Custom1Collide, ImageType.W1L7Custom2Collide,
                 ImageType.W2L3Custom1Collide, ImageType.W2L5LoopCollide, ImageType.W2L5TopCollide, ImageType.W2L5RightCollide, ImageType.HouseForeground,
                 ImageType.W1L5Background2, ImageType.W2L7Background1, ImageType.W4L1Background1, ImageType.W4L6GlobalBackground,
-                ImageType.W4L6MiddleBackground, ImageType.W4LABackground1};
+                ImageType.W4L6MiddleBackground, ImageType.W4LABackground1, ImageType.W1L1Pillar1Collide, ImageType.W1L1PillarRightBottomCollide, ImageType.W3L1Piece1};
             for (int i = 0; i < framed.Length; i++) {
                 Microsoft.Xna.Framework.Graphics.Texture2D image = TextureStatic.Get(framed[i]);
                 verts[(int) framed[i]] = MakeBox(image.Width, image.Height);
