@@ -49,7 +49,7 @@ namespace TheBridge.Tests
 
                 // The song fades in from silence over four seconds, up to the music volume of the settings.
                 Assert.True(Audio.MusicVolumeMultiplier < 0.5f);
-                Assert.True(fixture.StepUntil(() => Audio.MusicVolumeMultiplier > 0.99f, 8));
+                Assert.True(fixture.StepUntil(() => Audio.MusicVolumeMultiplier > 0.999f, 8));
                 fixture.Step();
                 Assert.Equal(Audio.MusicVolume, MediaPlayer.Volume, 2);
 

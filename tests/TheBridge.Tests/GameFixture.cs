@@ -63,6 +63,44 @@ namespace TheBridge.Tests
             return true;
         }
 
+        private object Platform
+        {
+            get { return typeof(Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game); }
+        }
+
+        private FieldInfo ExitingFlag
+        {
+            get { return Platform.GetType().GetField("_isExiting", BindingFlags.Instance | BindingFlags.NonPublic); }
+        }
+
+        /// <summary>
+        /// True once the game has asked MonoGame to end the program.
+        /// </summary>
+        internal bool IsExiting
+        {
+            get { return (int)ExitingFlag.GetValue(Platform) != 0; }
+        }
+
+        /// <summary>
+        /// Runs steps that may end the game, then takes the request back so the shared game goes on: the game's
+        /// Exiting handler, which stops its worker threads for good as the program ends, is kept off meanwhile.
+        /// </summary>
+        internal void WithoutEnding(Action steps)
+        {
+            FieldInfo exitingEvent = typeof(Game).GetField("Exiting", BindingFlags.Instance | BindingFlags.NonPublic);
+            object shutDown = exitingEvent.GetValue(Game);
+            exitingEvent.SetValue(Game, null);
+            try
+            {
+                steps();
+            }
+            finally
+            {
+                ExitingFlag.SetValue(Platform, 0);
+                exitingEvent.SetValue(Game, shutDown);
+            }
+        }
+
         /// <summary>
         /// The screen on top, or null.
         /// </summary>

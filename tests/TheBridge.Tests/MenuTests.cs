@@ -275,13 +275,14 @@ namespace TheBridge.Tests
                 Choose(Phrase.SaveAndExit);
                 Until(() => GameFixture.Top is VerifyExitScreen, 5);
                 Select(Phrase.VerifyQuitYes);
-                // The frame that runs QuitGameDelegate ends with MonoGame's platform marked as exiting; undone here so the shared game goes on.
-                FieldInfo exiting = ExitingField();
-                StandInPad.HeldKeys.Add(Keys.Enter);
-                fixture.Step();
-                StandInPad.HeldKeys.Remove(Keys.Enter);
-                Assert.Equal(1, (int)exiting.GetValue(PlatformOf(fixture.Game)));
-                exiting.SetValue(PlatformOf(fixture.Game), 0);
+                fixture.WithoutEnding(() =>
+                {
+                    StandInPad.HeldKeys.Add(Keys.Enter);
+                    fixture.Step();
+                    StandInPad.HeldKeys.Remove(Keys.Enter);
+                    Assert.True(fixture.IsExiting);
+                });
+                Assert.False(GameWorld.HasExitedGame);
             });
         }
 
@@ -407,16 +408,6 @@ namespace TheBridge.Tests
                 }
             }
             throw new InvalidOperationException(screen + " has no menu");
-        }
-
-        private static object PlatformOf(Game game)
-        {
-            return typeof(Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
-        }
-
-        private FieldInfo ExitingField()
-        {
-            return PlatformOf(fixture.Game).GetType().GetField("_isExiting", BindingFlags.Instance | BindingFlags.NonPublic);
         }
 
         #endregion Playing

@@ -1,0 +1,342 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using TheBridge.Awards;
+using TheBridge.Clock;
+using TheBridge.GameElements;
+using TheBridge.LevelObjects.Mechanics;
+using TheBridge.Levels;
+using TheBridge.Levels.Enums;
+using TheBridge.Screens;
+using TheBridge.Storage;
+using TheBridge.WispManagement;
+using Xunit;
+
+namespace TheBridge.Tests
+{
+    /// <summary>
+    /// Progress: beaten levels, the last level played, settings and awards kept in the save files and found
+    /// again by the next start; the awards' rules; the dark worlds after the win; the trial's end.
+    /// </summary>
+    [Collection("Game")]
+    public class ProgressTests
+    {
+        private static readonly LevelTitle[] AllLevels =
+        {
+            LevelTitle.World1Level1, LevelTitle.World1Level2, LevelTitle.World1Level3, LevelTitle.World1Level4, LevelTitle.World1Level5, LevelTitle.World1Level6,
+            LevelTitle.World2Level1, LevelTitle.World2Level2, LevelTitle.World2Level3, LevelTitle.World2Level4, LevelTitle.World2Level5, LevelTitle.World2Level6,
+            LevelTitle.World3Level1, LevelTitle.World3Level2, LevelTitle.World3Level3, LevelTitle.World3Level4, LevelTitle.World3Level5, LevelTitle.World3Level6,
+            LevelTitle.World4Level1, LevelTitle.World4Level2, LevelTitle.World4Level3, LevelTitle.World4Level4, LevelTitle.World4Level5, LevelTitle.World4Level6
+        };
+
+        private readonly GameFixture fixture;
+        private readonly Xunit.Abstractions.ITestOutputHelper output;
+
+        public ProgressTests(GameFixture fixture, Xunit.Abstractions.ITestOutputHelper output)
+        {
+            this.fixture = fixture;
+            this.output = output;
+        }
+
+        [Fact]
+        public void APlayedLevelIsBeatenWithItsTimeAfterARestartAndTheStartResumesAtItsHub()
+        {
+            try
+            {
+                ClearSave();
+                Level level = Load(LevelTitle.World1Level1);
+                Goal exit = level.LevelObjects.OfType<Goal>().Single(g => g.nextLevel != LevelTitle.Null);
+                EnterDoor(exit, () => CurrentLevel(exit.nextLevel) != null);
+
+                Assert.True(LevelTimesManager.HasBeatenLevel(LevelTitle.World1Level1, false));
+                long endTime = EndTime(LevelTitle.World1Level1);
+                Assert.Contains(endTime.ToString(), File.ReadAllText(SaveFile("thebridgesave")));
+
+                GameWorld.audioManager.MusicVolume = 0.3f;
+                SettingsManager.WriteFile();
+
+                Restart();
+
+                Assert.True(LevelTimesManager.HasBeatenLevel(LevelTitle.World1Level1, false));
+                Assert.False(LevelTimesManager.HasBeatenLevel(LevelTitle.World1Level3, false));
+                Assert.Equal(endTime, EndTime(LevelTitle.World1Level1));
+                Assert.Equal(LevelTitle.World1Hub, GameWorld.player.level.levelTitle);
+                Assert.Equal(0.3f, GameWorld.audioManager.MusicVolume, 3);
+            }
+            finally
+            {
+                GameWorld.audioManager.MusicVolume = 1f;
+                SettingsManager.WriteFile();
+                ClearSave();
+                Start();
+            }
+        }
+
+        [Fact]
+        public void AnAwardWonByItsRuleIsAnnouncedListedAndKeptAfterARestart()
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                ClearSave();
+                // World 2 Level 2 finished without rotating: the next level's start earns the Refrainer, won a moment later.
+                LevelManager.RecordWinLevel(LevelTitle.World2Level2);
+                Level.HasEverRotated = false;
+                LevelManager.EarnEndLevelAchievements();
+                Assert.False(Won(AwardType.Refrainer));
+                Assert.True(fixture.StepUntil(() => Won(AwardType.Refrainer), 15));
+
+                AwardNotification notification = Notification();
+                Assert.True(fixture.StepUntil(() => !notification.Finished, 5));
+                Assert.Equal(AwardType.Refrainer, notification.awardType);
+                Assert.Equal(new[] { AwardType.Refrainer }, AwardManager.Awards.Where(a => a.hasWonAward).Select(a => a.awardType));
+
+                // Won once: finishing the level again without rotating earns nothing new.
+                Assert.True(fixture.StepUntil(() => notification.Finished, 10));
+                Assert.False(AwardManager.WinAward(AwardType.Refrainer));
+
+                Restart();
+
+                Assert.Equal(new[] { AwardType.Refrainer }, AwardManager.Awards.Where(a => a.hasWonAward).Select(a => a.awardType));
+                Assert.Equal(Phrase.RefrainerTitle, AwardManager.Awards[(int)AwardType.Refrainer - 1].displayName);
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+                ClearSave();
+                Start();
+            }
+        }
+
+        [Fact]
+        public void TheWorldAwardsFollowTheWorldsBeatenAndTheTrialWinsNone()
+        {
+            try
+            {
+                ClearSave();
+                foreach (LevelTitle title in AllLevels.Take(6))
+                {
+                    LevelManager.RecordWinLevel(title);
+                }
+                LevelManager.MaintainPossibleWorldBasedAwards();
+                Assert.DoesNotContain(AwardManager.Awards, a => a.hasWonAward);
+
+                Guide.SimulateTrialMode = false;
+                LevelTimesManager.ClearCache();
+                LevelManager.MaintainPossibleWorldBasedAwards();
+                Assert.Equal(new[] { AwardType.Thinker }, AwardManager.Awards.Where(a => a.hasWonAward).Select(a => a.awardType));
+
+                LevelManager.UnlockVisionaryAchievement = true;
+                LevelManager.MaintainPossibleWorldBasedAwards();
+                Assert.True(Won(AwardType.Visionary));
+                Assert.True(Won(AwardType.Heretic) && Won(AwardType.Outcast) && Won(AwardType.Hermit) && Won(AwardType.Genius));
+                Assert.False(Won(AwardType.Academic));
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+                ClearSave();
+                // a new start, as the options' "clear saved data" goes on to: the game is left started, with a level
+                Start();
+            }
+        }
+
+        [Fact]
+        public void TheTrialEndsAtTheTrialOverHallwayWhoseDoorExitsTheGame()
+        {
+            try
+            {
+                ClearSave();
+                foreach (LevelTitle title in new[] { LevelTitle.World1Level1, LevelTitle.World1Level3, LevelTitle.World1Level5 })
+                {
+                    LevelManager.RecordWinLevel(title);
+                }
+                Assert.True(LevelManager.HasBeatenWorld(1, false));
+
+                Level hallway = Load(LevelTitle.World2HubDone);
+                Goal onward = hallway.LevelObjects.OfType<Goal>().Single(g => g.nextLevel != LevelTitle.Null);
+                Assert.Equal(LevelTitle.TrialOverHallway, onward.nextLevel);
+                EnterDoor(onward, () => CurrentLevel(LevelTitle.TrialOverHallway) != null);
+
+                Level trialOver = Loaded();
+                Assert.Equal(LevelTitle.TrialOverHallway, trialOver.levelTitle);
+                Goal exit = trialOver.LevelObjects.OfType<Goal>().ElementAt(1);
+                Assert.False(fixture.IsExiting);
+                fixture.WithoutEnding(() =>
+                {
+                    GameWorld.player.body.Position = exit.position;
+                    GameWorld.player.body.LinearVelocity = Vector2.Zero;
+                    Assert.True(Press(Keys.W, () => fixture.IsExiting, 10));
+                });
+                fixture.Step();
+                Assert.False(GameWorld.HasExitedGame);
+            }
+            finally
+            {
+                ClearSave();
+                Start();
+            }
+        }
+
+        [Fact]
+        public void TheFullGameAloneLeadsPastTheTrialsEnd()
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                ClearSave();
+                LevelManager.SwitchToLevel(LevelTitle.TrialOverHallway);
+                Level hallway = Loaded();
+                Assert.NotEqual(LevelTitle.TrialOverHallway, hallway.levelTitle);
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+                ClearSave();
+                Start();
+            }
+        }
+
+        private static bool Won(AwardType awardType)
+        {
+            return AwardManager.Awards[(int)awardType - 1].hasWonAward;
+        }
+
+        private static AwardNotification Notification()
+        {
+            return (AwardNotification)typeof(AwardManager).GetField("notification", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        }
+
+        private static long EndTime(LevelTitle title)
+        {
+            StartAndEndTime[] times = (StartAndEndTime[])typeof(LevelTimesManager).GetField("normalLevelLookups", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            return times[(int)title].EndTime;
+        }
+
+        private static string SaveFile(string name)
+        {
+            return Path.Combine(GameSaver.persistentDataPath, name + ".sav");
+        }
+
+        private static Level CurrentLevel(LevelTitle title)
+        {
+            return GameWorld.screens.OfType<Level>().FirstOrDefault(l => l.levelTitle == title && !l.Disposed);
+        }
+
+        /// <summary>
+        /// Puts the level in the game as the loading screen does, without its waits (long at the tests' slow frames).
+        /// </summary>
+        private Level Load(LevelTitle title)
+        {
+            GameClock.Reset();
+            GameWorld.ResetLevelContent();
+            Level.DontResetLevelContent = true;
+            GameWorld.player.level = null;
+            Level level = LevelManager.SwitchToLevelWithoutLoader(title).ThisAsLevel;
+            GameWorld.player.level = level;
+            level.DoInitialPhysicsIterations();
+            LevelManager.LoadAllImageAssetsForLevel(title);
+            GameWorld.screens.Insert(0, level);
+            GameWorld.player.StartDrawing();
+            fixture.Step();
+            return level;
+        }
+
+        /// <summary>
+        /// Waits past the loading screen, pressing to continue as the player does. The loading screen lets the
+        /// level start once frames come fast, so the frames are not held to the fixed time step meanwhile.
+        /// </summary>
+        private Level Loaded()
+        {
+            StandInPad.HeldKeys.Add(Keys.Enter);
+            fixture.Game.IsFixedTimeStep = false;
+            try
+            {
+                Assert.True(fixture.StepUntil(() => !GameWorld.screens.ContainsLoadingScreen() && GameWorld.player.level != null && !GameWorld.player.level.Disposed && GameWorld.player.level == GameFixture.Top, 30));
+            }
+            finally
+            {
+                StandInPad.HeldKeys.Remove(Keys.Enter);
+                fixture.Game.IsFixedTimeStep = true;
+            }
+            return GameWorld.player.level;
+        }
+
+        /// <summary>
+        /// Stands the player in an open door and presses the door button until the condition holds.
+        /// </summary>
+        private void EnterDoor(Goal door, System.Func<bool> entered)
+        {
+            door.IsOpen = true;
+            GameWorld.player.body.Position = door.position;
+            GameWorld.player.body.LinearVelocity = Vector2.Zero;
+            Assert.True(Press(Keys.W, entered, 20));
+        }
+
+        /// <summary>
+        /// Presses and releases a key, frame after frame, until the condition holds.
+        /// </summary>
+        private bool Press(Keys key, System.Func<bool> condition, double seconds)
+        {
+            try
+            {
+                return fixture.StepUntil(() =>
+                {
+                    if (!StandInPad.HeldKeys.Remove(key))
+                    {
+                        StandInPad.HeldKeys.Add(key);
+                    }
+                    return condition();
+                }, seconds);
+            }
+            finally
+            {
+                StandInPad.HeldKeys.Remove(key);
+            }
+        }
+
+        /// <summary>
+        /// What a new run of the program does: fresh progress in memory, a fresh reader of the save files,
+        /// the settings read, and the start screen, which reads the save and resumes at the last level's hub.
+        /// </summary>
+        private void Restart()
+        {
+            VerifyClearDataScreen.ExecuteGameRestart(false);
+            LevelTimesManager.Load();
+            AwardManager.Initiallize();
+            WispManager.Initiallize();
+            GameWorld.gameSaver = new GameSaver(GameWorld.GameTitle);
+            SettingsManager.LoadSettings();
+            Start();
+        }
+
+        private void Start()
+        {
+            GameWorld.screens.Play(new StartScreen());
+            fixture.Step();
+            fixture.Game.IsFixedTimeStep = false;
+            try
+            {
+                Assert.True(fixture.StepUntil(() => StartScreen.HasStartedGame && !GameWorld.screens.OfType<StartScreen>().Any() && !GameWorld.screens.ContainsLoadingScreen(), 40));
+            }
+            finally
+            {
+                fixture.Game.IsFixedTimeStep = true;
+            }
+        }
+
+        /// <summary>
+        /// Clears the saved progress as the options' "clear saved data" does; every screen is closed.
+        /// </summary>
+        private void ClearSave()
+        {
+            AwardManager.ClearAllAwards();
+            VerifyClearDataScreen.ExecuteGameRestart(true);
+            LevelTimesManager.ClearCache();
+            fixture.Step();
+        }
+    }
+}
