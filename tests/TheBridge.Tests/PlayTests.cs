@@ -9,6 +9,7 @@ using TheBridge.Input;
 using TheBridge.LevelObjects.Mechanics;
 using TheBridge.LevelObjects.Mechanics.Enums;
 using TheBridge.Levels;
+using TheBridge.Levels.Hub;
 using TheBridge.Levels.Enums;
 using TheBridge.Screens;
 using TheBridge.Storage;
@@ -92,6 +93,41 @@ namespace TheBridge.Tests
                 // the finale takes pausing away until it ends; a player never leaves it midway
                 GameWorld.screens.AllowPause = true;
                 Guide.SimulateTrialMode = true;
+            }
+        }
+
+        [Fact]
+        public void InTheHubWorldThePlayerWalksOnFromOneGroundToTheNextAndTheHouseDoorLeadsToWorld1sHallway()
+        {
+            try
+            {
+                Player player = GameWorld.player;
+                HubWorld hub = (HubWorld)Load(LevelTitle.HubWorldConfigurationAfterWorld1);
+                Assert.True(fixture.StepUntil(() => player.CanMove(), 15), "the player is not drawn in: " + player.state);
+
+                // where the lower ground meets the higher one, left of the house
+                player.body.Position = new Vector2(-1100, 500);
+                player.body.LinearVelocity = Vector2.Zero;
+                StandInPad.HeldKeys.Add(Controller.CustomWalkRight);
+                bool walked = fixture.StepUntil(() => player.body.Position.X > -750, 15);
+                StandInPad.HeldKeys.Remove(Controller.CustomWalkRight);
+                Assert.True(walked, "the player did not walk on: " + player.body.Position);
+
+                player.body.Position = hub.World1Door.position;
+                player.body.LinearVelocity = Vector2.Zero;
+                Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 5));
+                StandInPad.HeldKeys.Add(Controller.CustomOpenDoorAndInvert);
+                Assert.True(fixture.StepUntil(() => GameWorld.screens.OfType<LoadingScreen>().Any(l => l.levelToLoad == LevelTitle.World1Hub), 15), "the house door did not lead to World 1's hallway");
+            }
+            finally
+            {
+                StandInPad.HeldKeys.Clear();
+                fixture.StepUntil(() =>
+                {
+                    StandInPad.HeldKeys.SymmetricExceptWith(new[] { Keys.Enter });
+                    return !GameWorld.screens.ContainsLoadingScreen();
+                }, 40);
+                StandInPad.HeldKeys.Clear();
             }
         }
 

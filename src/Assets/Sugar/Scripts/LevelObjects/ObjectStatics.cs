@@ -346,12 +346,12 @@ namespace TheBridge.LevelObjects {
             verts[(int) ImageType.DeathBallOverlay] = RotationHelper.GetCircle(49.3f, 12);
             verts[(int) ImageType.HalfLoopCollide] = MakeHalfLoop();
 
-            // the hub's ground: each piece reaches halfway to its neighbours, its top 60 above its position
+            // the hub's ground: each piece's top reaches halfway to its neighbours, about 60 above its position
             ImageType[] grounds = {ImageType.HubWorldGround1, ImageType.HubWorldGround2, ImageType.HubWorldGround3, ImageType.HubWorldGround4,
                 ImageType.HubWorldGround5, ImageType.HubWorldGround6, ImageType.HubWorldGround7, ImageType.HubWorldGround8};
             float[] groundWidths = {930, 915, 863, 793, 727, 608, 580, 191};
             for (int i = 0; i < grounds.Length; i++) {
-                verts[(int) grounds[i]] = MakeBox(groundWidths[i], 120);
+                verts[(int) grounds[i]] = MakeGround(groundWidths[i], 120);
             }
 
             // outlines traced from art that is not here: the frame of the image
@@ -368,6 +368,15 @@ namespace TheBridge.LevelObjects {
 
         private static Vertices MakeBox(float width, float height) {
             return new Vertices(new Vector2[] {new Vector2(-width / 2, -height / 2), new Vector2(width / 2, -height / 2), new Vector2(width / 2, height / 2), new Vector2(-width / 2, height / 2)});
+        }
+
+        // its ends slope down at 30 degrees, so that the player walks on from one piece of ground to the next
+        private static Vertices MakeGround(float width, float height) {
+            float run = height * (float) Math.Sqrt(3);
+            Vertices p = new Vertices(new Vector2[] {new Vector2(-width / 2, -height / 2), new Vector2(width / 2, -height / 2), new Vector2(width / 2 + run, height / 2), new Vector2(-width / 2 - run, height / 2)});
+            Vector2 center = -p.GetCentroid();
+            p.Translate(ref center);
+            return p;
         }
 
         public static Vertices GetVertices(ImageType imageType) { return verts[(int) imageType]; }
