@@ -8,8 +8,10 @@ using TheBridge.Awards;
 using TheBridge.Clock;
 using TheBridge.GameElements;
 using TheBridge.LevelObjects.Mechanics;
+using TheBridge.LevelObjects.Platforms.Death;
 using TheBridge.Levels;
 using TheBridge.Levels.Enums;
+using TheBridge.Rendering;
 using TheBridge.Screens;
 using TheBridge.Storage;
 using TheBridge.WispManagement;
@@ -145,6 +147,41 @@ namespace TheBridge.Tests
         }
 
         [Fact]
+        public void AfterTheWinTheHypercubeTurnsTheWorldsDarkAndTheirLevelsPlayMirrored()
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                ClearSave();
+                foreach (LevelTitle title in AllLevels)
+                {
+                    LevelManager.RecordWinLevel(title);
+                }
+                Start();
+                Assert.True(GameWorld.HasWonGame);
+
+                Level hallway = Load(LevelTitle.World1Hub);
+                DarkLevelsUnlocker hypercube = hallway.LevelObjects.OfType<DarkLevelsUnlocker>().Single();
+                GameWorld.player.body.Position = ((GameAnimation)typeof(DarkLevelsUnlocker).GetField("animation", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(hypercube)).Position;
+                GameWorld.player.body.LinearVelocity = Vector2.Zero;
+                Assert.True(Press(Keys.W, () => GameWorld.EnableDarkWorlds, 10));
+
+                EnterDoor(hallway.LevelObjects.OfType<Goal>().Single(g => g.nextLevel == LevelTitle.World1Level1), () => GameWorld.screens.ContainsLoadingScreen());
+                Level level = Loaded();
+                Assert.Equal(LevelTitle.World1Level1, level.levelTitle);
+                Assert.True(Drawer.MirrorScreen);
+                Assert.Contains(level.DynamicBodies, b => b is DeathBall);
+            }
+            finally
+            {
+                GameWorld.EnableDarkWorlds = false;
+                Guide.SimulateTrialMode = true;
+                ClearSave();
+                Start();
+            }
+        }
+
+        [Fact]
         public void TheTrialEndsAtTheTrialOverHallwayWhoseDoorExitsTheGame()
         {
             try
@@ -251,15 +288,13 @@ namespace TheBridge.Tests
         /// </summary>
         private Level Loaded()
         {
-            StandInPad.HeldKeys.Add(Keys.Enter);
             fixture.Game.IsFixedTimeStep = false;
             try
             {
-                Assert.True(fixture.StepUntil(() => !GameWorld.screens.ContainsLoadingScreen() && GameWorld.player.level != null && !GameWorld.player.level.Disposed && GameWorld.player.level == GameFixture.Top, 30));
+                Assert.True(Press(Keys.Enter, () => !GameWorld.screens.ContainsLoadingScreen() && GameWorld.player.level != null && !GameWorld.player.level.Disposed && GameWorld.player.level == GameFixture.Top, 30));
             }
             finally
             {
-                StandInPad.HeldKeys.Remove(Keys.Enter);
                 fixture.Game.IsFixedTimeStep = true;
             }
             return GameWorld.player.level;
