@@ -3,7 +3,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using TheBridge.Clock;
 using TheBridge.GameElements;
+using TheBridge.Levels;
+using TheBridge.Levels.Enums;
 using TheBridge.Screens;
 using Xunit;
 
@@ -99,6 +102,25 @@ namespace TheBridge.Tests
                 ExitingFlag.SetValue(Platform, 0);
                 exitingEvent.SetValue(Game, shutDown);
             }
+        }
+
+        /// <summary>
+        /// Puts the level in the game as the loading screen does (without its waits, long at the tests' slow frames):
+        /// made by LevelManager, its first physics iterations, its images, then under the screens on top.
+        /// </summary>
+        internal Level Load(LevelTitle title)
+        {
+            GameClock.Reset();
+            GameWorld.ResetLevelContent();
+            Level.DontResetLevelContent = true;
+            GameWorld.player.level = null;
+            Level level = LevelManager.SwitchToLevelWithoutLoader(title).ThisAsLevel;
+            GameWorld.player.level = level;
+            level.DoInitialPhysicsIterations();
+            LevelManager.LoadAllImageAssetsForLevel(title);
+            GameWorld.screens.Insert(0, level);
+            GameWorld.player.StartDrawing();
+            return level;
         }
 
         /// <summary>

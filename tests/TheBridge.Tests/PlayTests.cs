@@ -47,8 +47,7 @@ namespace TheBridge.Tests
         }
 
         /// <summary>
-        /// Puts the level in the game as the loading screen does (without its waits): made by LevelManager,
-        /// its first physics iterations, its images, then under the screens on top.
+        /// Puts the level in the game as the loading screen does, once the start screen has gone and with no other screen.
         /// </summary>
         private Level Load(LevelTitle title)
         {
@@ -59,17 +58,7 @@ namespace TheBridge.Tests
                 GameWorld.screens[i].Disposed = true;
             }
             fixture.Step();
-            GameClock.Reset();
-            GameWorld.ResetLevelContent();
-            Level.DontResetLevelContent = true;
-            GameWorld.player.level = null;
-            Level level = LevelManager.SwitchToLevelWithoutLoader(title).ThisAsLevel;
-            GameWorld.player.level = level;
-            level.DoInitialPhysicsIterations();
-            LevelManager.LoadAllImageAssetsForLevel(title);
-            GameWorld.screens.Insert(0, level);
-            GameWorld.player.StartDrawing();
-            return level;
+            return fixture.Load(title);
         }
 
         [Theory]
@@ -121,13 +110,7 @@ namespace TheBridge.Tests
             }
             finally
             {
-                StandInPad.HeldKeys.Clear();
-                fixture.StepUntil(() =>
-                {
-                    StandInPad.HeldKeys.SymmetricExceptWith(new[] { Keys.Enter });
-                    return !GameWorld.screens.ContainsLoadingScreen();
-                }, 40);
-                StandInPad.HeldKeys.Clear();
+                FinishLoading();
             }
         }
 
@@ -182,16 +165,23 @@ namespace TheBridge.Tests
             }
             finally
             {
-                // the next level goes on loading in the background: let it start before another test plays
-                StandInPad.HeldKeys.Clear();
-                fixture.StepUntil(() =>
-                {
-                    StandInPad.HeldKeys.SymmetricExceptWith(new[] { Keys.Enter });
-                    return !GameWorld.screens.ContainsLoadingScreen();
-                }, 40);
-                StandInPad.HeldKeys.Clear();
+                FinishLoading();
                 Guide.SimulateTrialMode = true;
             }
+        }
+
+        /// <summary>
+        /// The next level goes on loading in the background: lets it start, pressing to continue, before another test plays.
+        /// </summary>
+        private void FinishLoading()
+        {
+            StandInPad.HeldKeys.Clear();
+            fixture.StepUntil(() =>
+            {
+                StandInPad.HeldKeys.SymmetricExceptWith(new[] { Keys.Enter });
+                return !GameWorld.screens.ContainsLoadingScreen();
+            }, 40);
+            StandInPad.HeldKeys.Clear();
         }
     }
 }

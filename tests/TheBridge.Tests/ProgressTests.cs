@@ -264,20 +264,11 @@ namespace TheBridge.Tests
         }
 
         /// <summary>
-        /// Puts the level in the game as the loading screen does, without its waits (long at the tests' slow frames).
+        /// Puts the level in the game as the loading screen does, and runs a frame of it.
         /// </summary>
         private Level Load(LevelTitle title)
         {
-            GameClock.Reset();
-            GameWorld.ResetLevelContent();
-            Level.DontResetLevelContent = true;
-            GameWorld.player.level = null;
-            Level level = LevelManager.SwitchToLevelWithoutLoader(title).ThisAsLevel;
-            GameWorld.player.level = level;
-            level.DoInitialPhysicsIterations();
-            LevelManager.LoadAllImageAssetsForLevel(title);
-            GameWorld.screens.Insert(0, level);
-            GameWorld.player.StartDrawing();
+            Level level = fixture.Load(title);
             fixture.Step();
             return level;
         }
