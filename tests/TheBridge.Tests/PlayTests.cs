@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
-using TheBridge.Clock;
 using TheBridge.GameElements;
 using TheBridge.Input;
 using TheBridge.LevelObjects.Mechanics;

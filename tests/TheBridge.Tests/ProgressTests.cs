@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using TheBridge.Awards;
-using TheBridge.Clock;
 using TheBridge.GameElements;
 using TheBridge.LevelObjects.Mechanics;
 using TheBridge.LevelObjects.Platforms.Death;
