@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -46,6 +47,22 @@ namespace TheBridge.Tests
         }
 
         /// <summary>
+        /// The levels whose start rests on a collision outline lost with the art (ObjectStatic's framed list and the
+        /// outlines made from their names), with that outline: the player, or the ball or key the level needs, falls.
+        /// </summary>
+        private static readonly Dictionary<LevelTitle, string> StartsOnLostOutline = new Dictionary<LevelTitle, string>
+        {
+            { LevelTitle.World2Level2, "W4L1Background1: the player falls" },
+            { LevelTitle.World2Level3, "W2L7Background1: the player falls" },
+            { LevelTitle.World2Level5, "W2L3Custom1Collide, FullLoopCollide, FullLoopSmallCollide: the player falls" },
+            { LevelTitle.World2Level6, "W1L5Background2: the death ball falls off" },
+            { LevelTitle.World3Level3, "W2L5TopCollide, W2L5RightCollide: the player falls" },
+            { LevelTitle.World3Level6, "semip75_178_collide, semip75_178_2_collide (made from their names): the player slides between them" },
+            { LevelTitle.World4Level1, "W4LABackground1: the key falls off" },
+            { LevelTitle.World4Level3, "W4L6GlobalBackground, W4L6MiddleBackground: the player falls" },
+        };
+
+        /// <summary>
         /// Puts the level in the game as the loading screen does, once the start screen has gone and with no other screen.
         /// </summary>
         private Level Load(LevelTitle title)
@@ -75,6 +92,16 @@ namespace TheBridge.Tests
                 fixture.StepUntil(() => false, 2);
                 Assert.Same(level, GameWorld.player.level);
                 Assert.Contains(level, GameWorld.screens);
+                if (StartsOnLostOutline.ContainsKey(title)) return;
+
+                // The player is drawn in and comes to stand (the intro's sleeps under its tree), then stays there, alive.
+                Player player = GameWorld.player;
+                PlayerState rest = title == LevelTitle.HubWorldConfigurationIntro ? PlayerState.Sleeping : PlayerState.Idle;
+                Assert.True(fixture.StepUntil(() => player.state == rest, 10), "not drawn in and standing within 12 s: " + player.state + " " + player.body.Position);
+                Vector2 stood = player.body.Position;
+                fixture.StepUntil(() => false, 1);
+                Assert.True(player.state == rest && Vector2.Distance(stood, player.body.Position) < 2, "did not stay standing: " + player.state + " " + player.body.Position);
+                Assert.DoesNotContain(GameWorld.screens, s => s is LevelOverScreen);
             }
             finally
             {
@@ -161,6 +188,39 @@ namespace TheBridge.Tests
                 StandInPad.HeldKeys.Remove(Controller.CustomOpenDoorAndInvert);
                 Assert.True(entered, "the goal did not lead on to World1Level2");
                 Assert.True(LevelTimesManager.HasBeatenLevel(LevelTitle.World1Level1, false));
+            }
+            finally
+            {
+                FinishLoading();
+                Guide.SimulateTrialMode = true;
+            }
+        }
+
+        [Fact]
+        public void World2Level4sPlayerWalksFromItsStartToItsGoalWhichLeadsOnToWorld2Level5()
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                // World 1 won, so the way on into World 2 is not turned back to the hub
+                LevelTimesManager.Reset();
+                for (LevelTitle title = LevelTitle.World1Level1; title <= LevelTitle.World1Level6; title++)
+                {
+                    LevelManager.RecordWinLevel(title);
+                }
+                Player player = GameWorld.player;
+                Load(LevelTitle.World2Level4);
+                Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 15), "the player does not stand: " + player.state + " " + player.body.Position);
+
+                Goal goal = player.level.LevelObjects.OfType<Goal>().Single();
+                StandInPad.HeldKeys.Add(Controller.CustomWalkRight);
+                bool reached = fixture.StepUntil(() => player.body.Position.X >= goal.position.X, 15);
+                StandInPad.HeldKeys.Remove(Controller.CustomWalkRight);
+                Assert.True(reached, "the player did not walk to the goal: " + player.body.Position + " " + player.state);
+                Assert.True(fixture.StepUntil(() => goal.IsPlayerAtDoor(true), 5), "not at the goal: " + player.body.Position + " " + player.state);
+                StandInPad.HeldKeys.Add(Controller.CustomOpenDoorAndInvert);
+                Assert.True(fixture.StepUntil(() => GameWorld.screens.OfType<LoadingScreen>().Any(l => l.levelToLoad == LevelTitle.World2Level5), 15), "the goal did not lead on to World2Level5");
+                Assert.True(LevelTimesManager.HasBeatenLevel(LevelTitle.World2Level4, false));
             }
             finally
             {

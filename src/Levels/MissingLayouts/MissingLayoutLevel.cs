@@ -52,7 +52,7 @@ namespace TheBridge.Levels
         public override void SetPlayerSpawnPoint()
         {
             base.SetPlayerSpawnPoint();
-            PlayerStartPosition = BoxStatic.FromGridPosition(0.5f, 1.5f);
+            PlayerStartPosition = BoxStatic.FromGridPosition(0.5f, 1f);
             PlayerStartRotation = 0f;
         }
     }
