@@ -7,9 +7,11 @@ using Microsoft.Xna.Framework.Input;
 using TheBridge.Awards;
 using TheBridge.GameElements;
 using TheBridge.LevelObjects.Mechanics;
+using TheBridge.LevelObjects.Mechanics.Enums;
 using TheBridge.LevelObjects.Platforms.Death;
 using TheBridge.Levels;
 using TheBridge.Levels.Enums;
+using TheBridge.Levels.Hub;
 using TheBridge.Rendering;
 using TheBridge.Screens;
 using TheBridge.Storage;
@@ -236,6 +238,65 @@ namespace TheBridge.Tests
             }
         }
 
+        [Fact]
+        public void AfterWorld4ThePlayerGoesFromTheHouseOverTheBridgeAndTheFinaleEndsInTheWinAndTheHubsIntro()
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                ClearSave();
+                foreach (LevelTitle title in AllLevels)
+                {
+                    LevelManager.RecordWinLevel(title);
+                }
+                // what World 4's hallway exit does
+                LevelManager.SwitchToLevel(LevelTitle.HubWorldConfigurationAfterWorld4);
+                HubWorld hub = (HubWorld)Loaded();
+                Player player = GameWorld.player;
+                Vector2[] gravity = hub.physicsSimulator.Gravity;
+                Assert.True(fixture.StepUntil(() => player.CanMove(), 15), "not drawn in: " + player.state);
+
+                // The basement: through its floor at the inverter, the world turned till its left wall is the floor, down
+                // that wall into the veil, where turning sets the block's plane so that the block rises once the world
+                // points down again; then along the passage to the warp onto the bridge.
+                Assert.True(Hold(Keys.A, () => player.body.Position.X < 400, 10), "not at the inverter: " + player.body.Position);
+                Assert.True(Hold(Keys.W, () => !player.body.Inverted, 5), "not inverted");
+                Assert.True(Hold(Keys.Right, () => gravity[0].X < -499, 10), "the world did not turn");
+                Assert.True(Hold(Keys.D, () => player.body.Position.Y > 1040, 10), "not down the wall: " + player.body.Position);
+                Assert.True(Hold(Keys.Right, () => System.Math.Abs(System.Math.Atan2(gravity[5].Y, gravity[5].X) - MathHelper.PiOver4) < 0.05, 30), "the veil's plane did not turn");
+                Assert.True(Hold(Keys.D, () => player.body.Position.Y > 1100, 10), "not out of the veil: " + player.body.Position);
+                Assert.True(Hold(Keys.Right, () => gravity[0].Y > 499, 10), "the world did not turn back");
+                Assert.True(Hold(Keys.D, HubWorld.IsPlayerOnTheBridge, 20), "not onto the bridge: " + player.body.Position);
+
+                // Along the bridge to its end: the crash, the explosion, the fall under the tree and sleep.
+                Assert.True(Hold(Keys.D, () => hub.theBridge.hasExploaded, 60), "no crash: " + player.body.Position);
+                Assert.True(fixture.StepUntil(() => player.state == PlayerState.Sleeping, 30), "not asleep under the tree: " + player.state + " " + player.body.Position);
+
+                // Rocking the world drops the apples, the last on the player's head; the finale ends and the hub is back at its intro.
+                int frame = 0;
+                Assert.True(fixture.StepUntil(() =>
+                {
+                    bool left = frame++ / 30 % 2 == 0;
+                    StandInPad.HeldKeys.Remove(left ? Keys.Right : Keys.Left);
+                    StandInPad.HeldKeys.Add(left ? Keys.Left : Keys.Right);
+                    return hub.theBridge.hasEnded;
+                }, 60), "the apple did not fall");
+                StandInPad.HeldKeys.Clear();
+                Assert.True(GameWorld.HasWonGame);
+                Assert.True(fixture.StepUntil(() => hub.levelTitle == LevelTitle.HubWorldConfigurationIntro, 30), "the hub is not back at its intro");
+                Assert.True(LevelTimesManager.HasBeatenLevel(LevelTitle.HubWorldConfigurationAfterWorld4, false));
+                Assert.Equal(PlayerState.Sleeping, player.state);
+            }
+            finally
+            {
+                StandInPad.HeldKeys.Clear();
+                GameWorld.screens.AllowPause = true;
+                Guide.SimulateTrialMode = true;
+                ClearSave();
+                Start();
+            }
+        }
+
         private static bool Won(AwardType awardType)
         {
             return AwardManager.Awards[(int)awardType - 1].hasWonAward;
@@ -299,6 +360,22 @@ namespace TheBridge.Tests
             GameWorld.player.body.Position = door.position;
             GameWorld.player.body.LinearVelocity = Vector2.Zero;
             Assert.True(Press(Keys.W, entered, 20));
+        }
+
+        /// <summary>
+        /// Holds a key down until the condition holds.
+        /// </summary>
+        private bool Hold(Keys key, System.Func<bool> condition, double seconds)
+        {
+            StandInPad.HeldKeys.Add(key);
+            try
+            {
+                return fixture.StepUntil(condition, seconds);
+            }
+            finally
+            {
+                StandInPad.HeldKeys.Remove(key);
+            }
         }
 
         /// <summary>

@@ -971,7 +971,6 @@ namespace TheBridge.Rendering
         OrbPositive,
         Particle,
         Pipe550x30A,
-        PlayerSleepingDarkBridge,
         PostPillar20x230,
         QuarterCircle1,
         QuarterCircle1B,

@@ -665,7 +665,7 @@ namespace TheBridge.LevelObjects.Mechanics
                     image = inverted ? ImageType.PlayerFallingWhite : ImageType.PlayerFalling;
                     break;
                 case PlayerState.Sleeping:
-                    image = HubWorld.IsPlayerOnTheBridge() ? ImageType.PlayerSleepingDarkBridge : ImageType.PlayerSleeping;
+                    image = HubWorld.IsPlayerOnTheBridge() ? ImageType.PlayerSleepingColor : ImageType.PlayerSleeping;
                     break;
                 case PlayerState.WakingUp:
                     image = ImageType.PlayerWake;

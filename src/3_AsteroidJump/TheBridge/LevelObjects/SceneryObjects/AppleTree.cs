@@ -238,7 +238,7 @@ namespace TheBridge.LevelObjects.SceneryObjects
                 {
                     if (!droppedWakingApple)
                         if (GameWorld.player.GetFrameIndex()%TextureStatic.GetFrames(
-                            HubWorld.IsPlayerOnTheBridge() ? ImageType.PlayerSleepingDarkBridge : ImageType.PlayerSleeping) == 9)
+                            HubWorld.IsPlayerOnTheBridge() ? ImageType.PlayerSleepingColor : ImageType.PlayerSleeping) == 9)
                             if (Math.Abs(GameWorld.controller.Contains(ActionType.RightTrigger) -
                                          GameWorld.controller.Contains(ActionType.LeftTrigger)) > 0.1f)
                             {
