@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using TheBridge.Clock;
 using TheBridge.GameElements;
 using TheBridge.Levels;
@@ -64,6 +65,22 @@ namespace TheBridge.Tests
                 Step();
             }
             return true;
+        }
+
+        /// <summary>
+        /// Holds a key down, stepping the game until the condition holds; false if it still doesn't after the given seconds.
+        /// </summary>
+        internal bool Hold(Keys key, Func<bool> condition, double seconds)
+        {
+            StandInPad.HeldKeys.Add(key);
+            try
+            {
+                return StepUntil(condition, seconds);
+            }
+            finally
+            {
+                StandInPad.HeldKeys.Remove(key);
+            }
         }
 
         private object Platform

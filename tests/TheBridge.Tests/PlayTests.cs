@@ -123,16 +123,12 @@ namespace TheBridge.Tests
                 // where the lower ground meets the higher one, left of the house
                 player.body.Position = new Vector2(-1100, 500);
                 player.body.LinearVelocity = Vector2.Zero;
-                StandInPad.HeldKeys.Add(Controller.CustomWalkRight);
-                bool walked = fixture.StepUntil(() => player.body.Position.X > -750, 15);
-                StandInPad.HeldKeys.Remove(Controller.CustomWalkRight);
-                Assert.True(walked, "the player did not walk on: " + player.body.Position);
+                Assert.True(fixture.Hold(Controller.CustomWalkRight, () => player.body.Position.X > -750, 15), "the player did not walk on: " + player.body.Position);
 
                 player.body.Position = hub.World1Door.position;
                 player.body.LinearVelocity = Vector2.Zero;
                 Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 5));
-                StandInPad.HeldKeys.Add(Controller.CustomOpenDoorAndInvert);
-                Assert.True(fixture.StepUntil(() => GameWorld.screens.OfType<LoadingScreen>().Any(l => l.levelToLoad == LevelTitle.World1Hub), 15), "the house door did not lead to World 1's hallway");
+                Assert.True(fixture.Hold(Controller.CustomOpenDoorAndInvert, () => GameWorld.screens.OfType<LoadingScreen>().Any(l => l.levelToLoad == LevelTitle.World1Hub), 15), "the house door did not lead to World 1's hallway");
             }
             finally
             {
@@ -157,36 +153,22 @@ namespace TheBridge.Tests
 
                 // Walk to the doorway (where the player stands depends on the level played before) and enter it.
                 Keys walk = player.body.Position.X < doorway.position.X ? Controller.CustomWalkRight : Controller.CustomWalkLeft;
-                StandInPad.HeldKeys.Add(walk);
-                bool reached = fixture.StepUntil(() => Math.Abs(player.body.Position.X - doorway.position.X) < 10, 15);
-                StandInPad.HeldKeys.Remove(walk);
-                Assert.True(reached, "the player did not walk to the doorway: " + player.body.Position);
+                Assert.True(fixture.Hold(walk, () => Math.Abs(player.body.Position.X - doorway.position.X) < 10, 15), "the player did not walk to the doorway: " + player.body.Position);
                 Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 5));
-                StandInPad.HeldKeys.Add(Controller.CustomOpenDoorAndInvert);
-                Assert.True(fixture.StepUntil(() => GameWorld.screens.OfType<LoadingScreen>().Any(l => l.levelToLoad == LevelTitle.World1Level1), 15), "the doorway did not lead to World1Level1");
-                StandInPad.HeldKeys.Remove(Controller.CustomOpenDoorAndInvert);
+                Assert.True(fixture.Hold(Controller.CustomOpenDoorAndInvert, () => GameWorld.screens.OfType<LoadingScreen>().Any(l => l.levelToLoad == LevelTitle.World1Level1), 15), "the doorway did not lead to World1Level1");
 
                 // The loading screen adds the level, then waits for the player to go on.
                 Assert.True(fixture.StepUntil(() => CurrentLevel(LevelTitle.World1Level1) != null, 20), "World1Level1 did not load");
-                StandInPad.HeldKeys.Add(Keys.Enter);
-                bool started = fixture.StepUntil(() => !GameWorld.screens.ContainsLoadingScreen() && player.CanMove(), 30);
-                StandInPad.HeldKeys.Remove(Keys.Enter);
-                Assert.True(started, "World1Level1 did not start: " + player.state);
+                Assert.True(fixture.Hold(Keys.Enter, () => !GameWorld.screens.ContainsLoadingScreen() && player.CanMove(), 30), "World1Level1 did not start: " + player.state);
 
                 // The door stands on the upper ledge; its way up, around the loops, is not walkable here (their outlines
                 // are lost with the art), so the player is set on the ledge left of the door and walks to it.
                 Goal goal = player.level.LevelObjects.OfType<Goal>().Single();
                 player.body.Position = goal.position + new Vector2(-60, 60);
                 player.body.LinearVelocity = Vector2.Zero;
-                StandInPad.HeldKeys.Add(Controller.CustomWalkRight);
-                reached = fixture.StepUntil(() => player.body.Position.X >= goal.position.X - 5, 10);
-                StandInPad.HeldKeys.Remove(Controller.CustomWalkRight);
-                Assert.True(reached, "the player did not walk to the goal: " + player.body.Position + " " + player.state);
+                Assert.True(fixture.Hold(Controller.CustomWalkRight, () => player.body.Position.X >= goal.position.X - 5, 10), "the player did not walk to the goal: " + player.body.Position + " " + player.state);
                 Assert.True(fixture.StepUntil(() => goal.IsPlayerAtDoor(true), 5), "not at the goal: " + player.body.Position + " " + player.state);
-                StandInPad.HeldKeys.Add(Controller.CustomOpenDoorAndInvert);
-                bool entered = fixture.StepUntil(() => GameWorld.screens.OfType<LoadingScreen>().Any(l => l.levelToLoad == LevelTitle.World1Level2), 15);
-                StandInPad.HeldKeys.Remove(Controller.CustomOpenDoorAndInvert);
-                Assert.True(entered, "the goal did not lead on to World1Level2");
+                Assert.True(fixture.Hold(Controller.CustomOpenDoorAndInvert, () => GameWorld.screens.OfType<LoadingScreen>().Any(l => l.levelToLoad == LevelTitle.World1Level2), 15), "the goal did not lead on to World1Level2");
                 Assert.True(LevelTimesManager.HasBeatenLevel(LevelTitle.World1Level1, false));
             }
             finally
@@ -213,13 +195,9 @@ namespace TheBridge.Tests
                 Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 15), "the player does not stand: " + player.state + " " + player.body.Position);
 
                 Goal goal = player.level.LevelObjects.OfType<Goal>().Single();
-                StandInPad.HeldKeys.Add(Controller.CustomWalkRight);
-                bool reached = fixture.StepUntil(() => player.body.Position.X >= goal.position.X, 15);
-                StandInPad.HeldKeys.Remove(Controller.CustomWalkRight);
-                Assert.True(reached, "the player did not walk to the goal: " + player.body.Position + " " + player.state);
+                Assert.True(fixture.Hold(Controller.CustomWalkRight, () => player.body.Position.X >= goal.position.X, 15), "the player did not walk to the goal: " + player.body.Position + " " + player.state);
                 Assert.True(fixture.StepUntil(() => goal.IsPlayerAtDoor(true), 5), "not at the goal: " + player.body.Position + " " + player.state);
-                StandInPad.HeldKeys.Add(Controller.CustomOpenDoorAndInvert);
-                Assert.True(fixture.StepUntil(() => GameWorld.screens.OfType<LoadingScreen>().Any(l => l.levelToLoad == LevelTitle.World2Level5), 15), "the goal did not lead on to World2Level5");
+                Assert.True(fixture.Hold(Controller.CustomOpenDoorAndInvert, () => GameWorld.screens.OfType<LoadingScreen>().Any(l => l.levelToLoad == LevelTitle.World2Level5), 15), "the goal did not lead on to World2Level5");
                 Assert.True(LevelTimesManager.HasBeatenLevel(LevelTitle.World2Level4, false));
             }
             finally

@@ -259,17 +259,17 @@ namespace TheBridge.Tests
                 // The basement: through its floor at the inverter, the world turned till its left wall is the floor, down
                 // that wall into the veil, where turning sets the block's plane so that the block rises once the world
                 // points down again; then along the passage to the warp onto the bridge.
-                Assert.True(Hold(Keys.A, () => player.body.Position.X < 400, 10), "not at the inverter: " + player.body.Position);
-                Assert.True(Hold(Keys.W, () => !player.body.Inverted, 5), "not inverted");
-                Assert.True(Hold(Keys.Right, () => gravity[0].X < -499, 10), "the world did not turn");
-                Assert.True(Hold(Keys.D, () => player.body.Position.Y > 1040, 10), "not down the wall: " + player.body.Position);
-                Assert.True(Hold(Keys.Right, () => System.Math.Abs(System.Math.Atan2(gravity[5].Y, gravity[5].X) - MathHelper.PiOver4) < 0.05, 30), "the veil's plane did not turn");
-                Assert.True(Hold(Keys.D, () => player.body.Position.Y > 1100, 10), "not out of the veil: " + player.body.Position);
-                Assert.True(Hold(Keys.Right, () => gravity[0].Y > 499, 10), "the world did not turn back");
-                Assert.True(Hold(Keys.D, HubWorld.IsPlayerOnTheBridge, 20), "not onto the bridge: " + player.body.Position);
+                Assert.True(fixture.Hold(Keys.A, () => player.body.Position.X < 400, 10), "not at the inverter: " + player.body.Position);
+                Assert.True(fixture.Hold(Keys.W, () => !player.body.Inverted, 5), "not inverted");
+                Assert.True(fixture.Hold(Keys.Right, () => gravity[0].X < -499, 10), "the world did not turn");
+                Assert.True(fixture.Hold(Keys.D, () => player.body.Position.Y > 1040, 10), "not down the wall: " + player.body.Position);
+                Assert.True(fixture.Hold(Keys.Right, () => System.Math.Abs(System.Math.Atan2(gravity[5].Y, gravity[5].X) - MathHelper.PiOver4) < 0.05, 30), "the veil's plane did not turn");
+                Assert.True(fixture.Hold(Keys.D, () => player.body.Position.Y > 1100, 10), "not out of the veil: " + player.body.Position);
+                Assert.True(fixture.Hold(Keys.Right, () => gravity[0].Y > 499, 10), "the world did not turn back");
+                Assert.True(fixture.Hold(Keys.D, HubWorld.IsPlayerOnTheBridge, 20), "not onto the bridge: " + player.body.Position);
 
                 // Along the bridge to its end: the crash, the explosion, the fall under the tree and sleep.
-                Assert.True(Hold(Keys.D, () => hub.theBridge.hasExploaded, 60), "no crash: " + player.body.Position);
+                Assert.True(fixture.Hold(Keys.D, () => hub.theBridge.hasExploaded, 60), "no crash: " + player.body.Position);
                 Assert.True(fixture.StepUntil(() => player.state == PlayerState.Sleeping, 30), "not asleep under the tree: " + player.state + " " + player.body.Position);
 
                 // Rocking the world drops the apples, the last on the player's head; the finale ends and the hub is back at its intro.
@@ -360,22 +360,6 @@ namespace TheBridge.Tests
             GameWorld.player.body.Position = door.position;
             GameWorld.player.body.LinearVelocity = Vector2.Zero;
             Assert.True(Press(Keys.W, entered, 20));
-        }
-
-        /// <summary>
-        /// Holds a key down until the condition holds.
-        /// </summary>
-        private bool Hold(Keys key, System.Func<bool> condition, double seconds)
-        {
-            StandInPad.HeldKeys.Add(key);
-            try
-            {
-                return fixture.StepUntil(condition, seconds);
-            }
-            finally
-            {
-                StandInPad.HeldKeys.Remove(key);
-            }
         }
 
         /// <summary>
