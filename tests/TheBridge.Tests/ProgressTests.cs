@@ -12,6 +12,7 @@ using TheBridge.LevelObjects.Platforms.Death;
 using TheBridge.Levels;
 using TheBridge.Levels.Enums;
 using TheBridge.Levels.Hub;
+using TheBridge.Mathematics;
 using TheBridge.Rendering;
 using TheBridge.Screens;
 using TheBridge.Storage;
@@ -163,7 +164,7 @@ namespace TheBridge.Tests
 
                 Level hallway = Load(LevelTitle.World1Hub);
                 DarkLevelsUnlocker hypercube = hallway.LevelObjects.OfType<DarkLevelsUnlocker>().Single();
-                GameWorld.player.body.Position = ((GameAnimation)typeof(DarkLevelsUnlocker).GetField("animation", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(hypercube)).Position;
+                GameWorld.player.body.Position = CubePosition(hypercube);
                 GameWorld.player.body.LinearVelocity = Vector2.Zero;
                 Assert.True(Press(Keys.W, () => GameWorld.EnableDarkWorlds, 10));
 
@@ -244,44 +245,11 @@ namespace TheBridge.Tests
             Guide.SimulateTrialMode = false;
             try
             {
-                ClearSave();
-                foreach (LevelTitle title in AllLevels)
-                {
-                    LevelManager.RecordWinLevel(title);
-                }
-                // what World 4's hallway exit does
-                LevelManager.SwitchToLevel(LevelTitle.HubWorldConfigurationAfterWorld4);
-                HubWorld hub = (HubWorld)Loaded();
+                HubWorld hub = SleepUnderTheFinalesTree(false);
                 Player player = GameWorld.player;
-                Vector2[] gravity = hub.physicsSimulator.Gravity;
-                Assert.True(fixture.StepUntil(() => player.CanMove(), 15), "not drawn in: " + player.state);
-
-                // The basement: through its floor at the inverter, the world turned till its left wall is the floor, down
-                // that wall into the veil, where turning sets the block's plane so that the block rises once the world
-                // points down again; then along the passage to the warp onto the bridge.
-                Assert.True(fixture.Hold(Keys.A, () => player.body.Position.X < 400, 10), "not at the inverter: " + player.body.Position);
-                Assert.True(fixture.Hold(Keys.W, () => !player.body.Inverted, 5), "not inverted");
-                Assert.True(fixture.Hold(Keys.Right, () => gravity[0].X < -499, 10), "the world did not turn");
-                Assert.True(fixture.Hold(Keys.D, () => player.body.Position.Y > 1040, 10), "not down the wall: " + player.body.Position);
-                Assert.True(fixture.Hold(Keys.Right, () => System.Math.Abs(System.Math.Atan2(gravity[5].Y, gravity[5].X) - MathHelper.PiOver4) < 0.05, 30), "the veil's plane did not turn");
-                Assert.True(fixture.Hold(Keys.D, () => player.body.Position.Y > 1100, 10), "not out of the veil: " + player.body.Position);
-                Assert.True(fixture.Hold(Keys.Right, () => gravity[0].Y > 499, 10), "the world did not turn back");
-                Assert.True(fixture.Hold(Keys.D, HubWorld.IsPlayerOnTheBridge, 20), "not onto the bridge: " + player.body.Position);
-
-                // Along the bridge to its end: the crash, the explosion, the fall under the tree and sleep.
-                Assert.True(fixture.Hold(Keys.D, () => hub.theBridge.hasExploaded, 60), "no crash: " + player.body.Position);
-                Assert.True(fixture.StepUntil(() => player.state == PlayerState.Sleeping, 30), "not asleep under the tree: " + player.state + " " + player.body.Position);
 
                 // Rocking the world drops the apples, the last on the player's head; the finale ends and the hub is back at its intro.
-                int frame = 0;
-                Assert.True(fixture.StepUntil(() =>
-                {
-                    bool left = frame++ / 30 % 2 == 0;
-                    StandInPad.HeldKeys.Remove(left ? Keys.Right : Keys.Left);
-                    StandInPad.HeldKeys.Add(left ? Keys.Left : Keys.Right);
-                    return hub.theBridge.hasEnded;
-                }, 60), "the apple did not fall");
-                StandInPad.HeldKeys.Clear();
+                Assert.True(Rock(() => hub.theBridge.hasEnded), "the apple did not fall");
                 Assert.True(GameWorld.HasWonGame);
                 Assert.True(fixture.StepUntil(() => hub.levelTitle == LevelTitle.HubWorldConfigurationIntro, 30), "the hub is not back at its intro");
                 Assert.True(LevelTimesManager.HasBeatenLevel(LevelTitle.HubWorldConfigurationAfterWorld4, false));
@@ -289,12 +257,131 @@ namespace TheBridge.Tests
             }
             finally
             {
-                StandInPad.HeldKeys.Clear();
-                GameWorld.screens.AllowPause = true;
-                Guide.SimulateTrialMode = true;
-                ClearSave();
-                Start();
+                EndFinale();
             }
+        }
+
+        [Fact]
+        public void InTheDarkWorldsTheFinalesPlayerWakesUnderTheTreeAndFallsOntoTheHypercubeWhichEndsTheGameInTheCredits()
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                HubWorld hub = SleepUnderTheFinalesTree(true);
+                Player player = GameWorld.player;
+                Vector2[] gravity = hub.physicsSimulator.Gravity;
+
+                // The apple wakes the player, who turns the world to fall onto the hypercube over the house: each frame the world is
+                // turned towards the fall that carries the player there (on the mirrored screen, Right turns it as Left does).
+                Assert.True(Rock(hub.theBridge.HasWokeUp), "not woken under the tree");
+                Vector2 cube = CubePosition(hub.LevelObjects.OfType<DarkLevelsUnlocker>().Single(c => CubePosition(c).X > 50000));
+                Assert.True(fixture.StepUntil(() =>
+                {
+                    Vector2 velocity = player.body.LinearVelocity;
+                    Vector2 wanted = Vector2.Normalize(cube - player.body.Position) * System.Math.Max(velocity.Length(), 500) - velocity;
+                    StandInPad.HeldKeys.Clear();
+                    if (RotationHelper.AngleDifference(gravity[0], wanted) > 0.03f)
+                    {
+                        StandInPad.HeldKeys.Add(gravity[0].X * wanted.Y - gravity[0].Y * wanted.X > 0 ? Keys.Right : Keys.Left);
+                    }
+                    return hub.theBridge.hasEnded;
+                }, 60), "not onto the hypercube: " + player.body.Position);
+                StandInPad.HeldKeys.Clear();
+
+                Assert.True(fixture.StepUntil(() => hub.levelTitle == LevelTitle.HubWorldConfigurationIntro, 30), "the hub is not back at its intro");
+                Assert.True(fixture.StepUntil(() => GameWorld.screens.Exists(s => s is CreditsScreen), 5), "no credits");
+                Assert.True(GameWorld.HasWonGame);
+                Assert.False(GameWorld.EnableDarkWorlds);
+                Assert.True(Won(AwardType.Visionary));
+            }
+            finally
+            {
+                EndFinale();
+            }
+        }
+
+        /// <summary>
+        /// The full game won (in the dark worlds, their mirrored levels too), World 4's hallway exit to the hub, and the way a player
+        /// takes with the keys from the house over the bridge to the crash and sleep under the finale's tree.
+        /// </summary>
+        private HubWorld SleepUnderTheFinalesTree(bool darkWorlds)
+        {
+            ClearSave();
+            for (int pass = 0; pass <= (darkWorlds ? 1 : 0); pass++)
+            {
+                GameWorld.EnableDarkWorlds = pass == 1;
+                foreach (LevelTitle title in AllLevels)
+                {
+                    LevelManager.RecordWinLevel(title);
+                }
+            }
+            // what World 4's hallway exit does
+            LevelManager.SwitchToLevel(LevelTitle.HubWorldConfigurationAfterWorld4);
+            HubWorld hub = (HubWorld)Loaded();
+            Player player = GameWorld.player;
+            Vector2[] gravity = hub.physicsSimulator.Gravity;
+            Assert.True(fixture.StepUntil(() => player.CanMove(), 15), "not drawn in: " + player.state);
+
+            // The basement: through its floor at the inverter, the world turned till its left wall is the floor, down
+            // that wall into the veil, where turning sets the block's plane so that the block rises once the world
+            // points down again; then along the passage to the warp onto the bridge.
+            Assert.True(fixture.Hold(Seen(Keys.A), () => player.body.Position.X < 400, 10), "not at the inverter: " + player.body.Position);
+            Assert.True(fixture.Hold(Keys.W, () => !player.body.Inverted, 5), "not inverted");
+            Assert.True(fixture.Hold(Seen(Keys.Right), () => gravity[0].X < -499, 10), "the world did not turn");
+            Assert.True(fixture.Hold(Seen(Keys.D), () => player.body.Position.Y > 1040, 10), "not down the wall: " + player.body.Position);
+            Assert.True(fixture.Hold(Seen(Keys.Right), () => System.Math.Abs(System.Math.Atan2(gravity[5].Y, gravity[5].X) - MathHelper.PiOver4) < 0.05, 30), "the veil's plane did not turn");
+            Assert.True(fixture.Hold(Seen(Keys.D), () => player.body.Position.Y > 1100, 10), "not out of the veil: " + player.body.Position);
+            Assert.True(fixture.Hold(Seen(Keys.Right), () => gravity[0].Y > 499, 10), "the world did not turn back");
+            Assert.True(fixture.Hold(Seen(Keys.D), HubWorld.IsPlayerOnTheBridge, 20), "not onto the bridge: " + player.body.Position);
+
+            // Along the bridge to its end: the crash, the explosion, the fall under the tree and sleep.
+            Assert.True(fixture.Hold(Seen(Keys.D), () => hub.theBridge.hasExploaded, 60), "no crash: " + player.body.Position);
+            Assert.True(fixture.StepUntil(() => player.state == PlayerState.Sleeping, 30), "not asleep under the tree: " + player.state + " " + player.body.Position);
+            return hub;
+        }
+
+        /// <summary>
+        /// The key that does on the screen what the given one does: the dark worlds' mirrored screen swaps left and right.
+        /// </summary>
+        private static Keys Seen(Keys key)
+        {
+            if (!Drawer.MirrorScreen)
+            {
+                return key;
+            }
+            return key == Keys.A ? Keys.D : key == Keys.D ? Keys.A : key == Keys.Left ? Keys.Right : Keys.Left;
+        }
+
+        /// <summary>
+        /// Rocks the world left and right, as a player wakes a sleeper under a tree, until the condition holds.
+        /// </summary>
+        private bool Rock(System.Func<bool> condition)
+        {
+            int frame = 0;
+            bool held = fixture.StepUntil(() =>
+            {
+                bool left = frame++ / 30 % 2 == 0;
+                StandInPad.HeldKeys.Remove(left ? Keys.Right : Keys.Left);
+                StandInPad.HeldKeys.Add(left ? Keys.Left : Keys.Right);
+                return condition();
+            }, 60);
+            StandInPad.HeldKeys.Clear();
+            return held;
+        }
+
+        private void EndFinale()
+        {
+            StandInPad.HeldKeys.Clear();
+            GameWorld.screens.AllowPause = true;
+            GameWorld.EnableDarkWorlds = false;
+            Guide.SimulateTrialMode = true;
+            ClearSave();
+            Start();
+        }
+
+        private static Vector2 CubePosition(DarkLevelsUnlocker hypercube)
+        {
+            return ((GameAnimation)typeof(DarkLevelsUnlocker).GetField("animation", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(hypercube)).Position;
         }
 
         private static bool Won(AwardType awardType)
