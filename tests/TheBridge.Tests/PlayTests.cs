@@ -94,7 +94,7 @@ namespace TheBridge.Tests
                 Assert.Contains(level, GameWorld.screens);
                 if (StartsOnLostOutline.ContainsKey(title)) return;
 
-                // The player is drawn in and comes to stand (the intro's sleeps under its tree), then stays there, alive.
+                // The player is drawn in and comes to stand (in the hub's intro it sleeps under its tree), then stays there, alive.
                 Player player = GameWorld.player;
                 PlayerState rest = title == LevelTitle.HubWorldConfigurationIntro ? PlayerState.Sleeping : PlayerState.Idle;
                 Assert.True(fixture.StepUntil(() => player.state == rest, 10), "not drawn in and standing within 12 s: " + player.state + " " + player.body.Position);

@@ -272,7 +272,7 @@ namespace TheBridge.Tests
                 Vector2[] gravity = hub.physicsSimulator.Gravity;
 
                 // The apple wakes the player, who turns the world to fall onto the hypercube over the house: each frame the world is
-                // turned towards the fall that carries the player there (on the mirrored screen, Right turns it as Left does).
+                // turned towards the fall that carries the player there.
                 Assert.True(Rock(hub.theBridge.HasWokeUp), "not woken under the tree");
                 Vector2 cube = CubePosition(hub.LevelObjects.OfType<DarkLevelsUnlocker>().Single(c => CubePosition(c).X > 50000));
                 Assert.True(fixture.StepUntil(() =>
@@ -282,7 +282,7 @@ namespace TheBridge.Tests
                     StandInPad.HeldKeys.Clear();
                     if (RotationHelper.AngleDifference(gravity[0], wanted) > 0.03f)
                     {
-                        StandInPad.HeldKeys.Add(gravity[0].X * wanted.Y - gravity[0].Y * wanted.X > 0 ? Keys.Right : Keys.Left);
+                        StandInPad.HeldKeys.Add(Seen(gravity[0].X * wanted.Y - gravity[0].Y * wanted.X > 0 ? Keys.Left : Keys.Right));
                     }
                     return hub.theBridge.hasEnded;
                 }, 60), "not onto the hypercube: " + player.body.Position);

@@ -102,9 +102,7 @@ namespace TheBridge.Tests
                 GameWorld.player.Kill(true);
                 Assert.True(fixture.StepUntil(() => GameFixture.Top is LevelOverScreen, 10));
 
-                StandInPad.HeldKeys.Add(Keys.Space);
-                Assert.True(fixture.StepUntil(() => GameWorld.player.state != PlayerState.Dying, 10));
-                StandInPad.HeldKeys.Remove(Keys.Space);
+                Assert.True(fixture.Hold(Keys.Space, () => GameWorld.player.state != PlayerState.Dying, 10));
                 Assert.True(fixture.StepUntil(() => !TimeBacktracker.IsActive() && !GameWorld.screens.OfType<LevelOverScreen>().Any(), 10));
 
                 Vector2 revived = GameWorld.player.body.Position;
