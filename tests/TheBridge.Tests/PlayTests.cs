@@ -207,6 +207,47 @@ namespace TheBridge.Tests
             }
         }
 
+        [Fact]
+        public void World1Level2IsPlayedWithKeysFromItsStartRoundTheHalfLoopToItsDoorWhichLeadsOnToWorld1Level3()
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                LevelTimesManager.Reset();
+                Player player = GameWorld.player;
+                Level level = Load(LevelTitle.World1Level2);
+                Vector2[] gravity = level.physicsSimulator.Gravity;
+                Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 15), "the player does not stand: " + player.state + " " + player.body.Position);
+                Func<string> where = () => player.body.Position + " " + player.state + " gravity " + gravity[0];
+
+                // Up: the block slides up out of the lower corridor and the player lands under the middle row, then walks
+                // (upside down) along it past its round end.
+                Assert.True(fixture.Hold(Controller.CustomRotateClockwise, () => gravity[0].Y < -499, 15), where());
+                fixture.StepUntil(() => false, 2);
+                Assert.True(fixture.Hold(Controller.CustomWalkLeft, () => player.body.Position.X > 750, 15), "stopped under the middle row: " + where());
+                // Right, into the half loop; up and left round it, along the upper corridor; down onto the middle row.
+                Assert.True(fixture.Hold(Controller.CustomRotateCounterClockwise, () => gravity[0].X > 499, 15), where());
+                fixture.StepUntil(() => false, 2);
+                Assert.True(fixture.Hold(Controller.CustomRotateClockwise, () => gravity[0].Y < -499, 15), where());
+                fixture.StepUntil(() => false, 2);
+                Assert.True(fixture.Hold(Controller.CustomRotateClockwise, () => gravity[0].X < -499, 15), where());
+                fixture.StepUntil(() => false, 2);
+                Assert.True(fixture.Hold(Controller.CustomRotateClockwise, () => gravity[0].Y > 499, 15), where());
+                Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle && player.body.Position.Y < 400, 5), "not on the middle row: " + where());
+
+                Goal goal = level.LevelObjects.OfType<Goal>().Single();
+                Assert.True(fixture.Hold(Controller.CustomWalkLeft, () => player.body.Position.X <= goal.position.X + 5, 15), "stopped on the middle row: " + where());
+                Assert.True(fixture.StepUntil(() => goal.IsPlayerAtDoor(true), 5), "not at the door: " + where());
+                Assert.True(fixture.Hold(Controller.CustomOpenDoorAndInvert, () => GameWorld.screens.OfType<LoadingScreen>().Any(l => l.levelToLoad == LevelTitle.World1Level3), 15), "the door did not lead on to World1Level3");
+                Assert.True(LevelTimesManager.HasBeatenLevel(LevelTitle.World1Level2, false));
+            }
+            finally
+            {
+                FinishLoading();
+                Guide.SimulateTrialMode = true;
+            }
+        }
+
         /// <summary>
         /// The next level goes on loading in the background: lets it start, pressing to continue, before another test plays.
         /// </summary>

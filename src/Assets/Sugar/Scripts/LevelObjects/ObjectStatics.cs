@@ -308,7 +308,9 @@ namespace TheBridge.LevelObjects {
             verts[(int) ImageType.Platform_178_178_HorzCollide_Cut] = verts[(int) ImageType.Box178x178];
             verts[(int) ImageType.Platform_178_178_VertCollide] = verts[(int) ImageType.Box178x178];
             verts[(int) ImageType.Platform_178_178_VertCollide_Cut] = verts[(int) ImageType.Box178x178];
-            verts[(int) ImageType.BlockCollide] = verts[(int) ImageType.Box178x178];
+            // World1Level2's middle row: the pieces at x 120, 320, 540.1 and 740.1 stand 200 apart from the left wall's face at x 20,
+            // and the Block's ends (Length 245, stops at y 645 and 355) stop at y 400 and 600, the row's faces
+            verts[(int) ImageType.BlockCollide] = MakeBox(200, 200);
             verts[(int) ImageType.spline178_collide] = MakeBox(178, 712);
             verts[(int) ImageType.spline178_4_collide] = verts[(int) ImageType.spline178_collide];
             verts[(int) ImageType.spline178_2_collide] = MakeBox(712, 178);
@@ -326,14 +328,17 @@ namespace TheBridge.LevelObjects {
             verts[(int) ImageType.BasementBlockBackground] = MakeBox(20, 216);
             verts[(int) ImageType.W4LDBlockCollide] = MakeBox(20, 564);
 
-            // quarter discs filling a cell on the side of QuarterCircle1..4 (top right, bottom right, bottom left, top left)
+            // quarter discs filling a cell on the side of QuarterCircle1..4 (top right, bottom right, bottom left, top left);
+            // the quarterCircle178 pieces stand on a room's corner and fill it outside a quarter circle of radius 178 centred 178 from
+            // it diagonally into the room: World2Level1's right wall face (x 1103.6), its end (y 267) and floor top (y 445) are each 178
+            // from its PlayerRetentionRegion's centre (925.6, 267), its left wall face (x 142.4) and ceiling (y 178) 178 from (320.4, 356)
             ImageType[] quarters = {ImageType.quarterCircle178_collide, ImageType.quarterCircle178_2_collide, ImageType.quarterCircle178_3_collide, ImageType.quarterCircle178_4_collide};
             ImageType[] squareQuarters = {ImageType.quarterSqCircle_collide, ImageType.quarterSqCircle_2_collide, ImageType.quarterSqCircle_3_collide, ImageType.quarterSqCircle_4_collide};
             for (int i = 0; i < 4; i++) {
                 float offset = (float) Math.PI * ((4 - i) % 4) / 2;
                 float mid = offset + (float) Math.PI / 4;
-                verts[(int) quarters[i]] = MakeSector(-125.865f * new Vector2((float) Math.Cos(mid), -(float) Math.Sin(mid)), offset, (float) Math.PI / 2, 178);
-                verts[(int) squareQuarters[i]] = verts[(int) quarters[i]];
+                verts[(int) squareQuarters[i]] = MakeSector(-125.865f * new Vector2((float) Math.Cos(mid), -(float) Math.Sin(mid)), offset, (float) Math.PI / 2, 178);
+                verts[(int) quarters[i]] = MakeCorner(-251.73f * new Vector2((float) Math.Cos(mid), -(float) Math.Sin(mid)), offset, 178);
             }
 
             // half discs and three quarter half discs across a cell, on the side of TubeHalfCircle1/2 and SplineP75_1/2
@@ -342,7 +347,7 @@ namespace TheBridge.LevelObjects {
             verts[(int) ImageType.semip75_178_collide] = MakeSector(Vector2.Zero, (float) Math.PI * 3 / 2, (float) Math.PI * 3 / 4, 89);
             verts[(int) ImageType.semip75_178_2_collide] = MakeSector(Vector2.Zero, 0, (float) Math.PI * 3 / 4, 89);
 
-            verts[(int) ImageType.BlockCircleCollide] = RotationHelper.GetCircle(89, 12);
+            verts[(int) ImageType.BlockCircleCollide] = RotationHelper.GetCircle(100, 12); // in the BlockCollide square at World1Level2's row's end
             verts[(int) ImageType.DeathBallOverlay] = RotationHelper.GetCircle(49.3f, 12);
             verts[(int) ImageType.HalfLoopCollide] = MakeHalfLoop();
 
@@ -391,6 +396,19 @@ namespace TheBridge.LevelObjects {
 
             points.Add(center);
             MakeCurve(points, center, offsetRadians, totalRadians, radius, DefaultCurveResolution, false);
+
+            Vertices p = new Vertices(points.ToArray());
+            Vector2 v = PerspectiveFinder.GetOffsetVector();
+            p.Translate(ref v);
+            return p;
+        }
+
+        // The solid between a corner and a quarter circle whose ends touch the corner's two sides; off-centre, as MakeSector.
+        private static Vertices MakeCorner(Vector2 center, float offsetRadians, float radius) {
+            List<Vector2> points = new List<Vector2>();
+
+            points.Add(center + radius * new Vector2((float) Math.Cos(offsetRadians) - (float) Math.Sin(offsetRadians), -(float) Math.Sin(offsetRadians) - (float) Math.Cos(offsetRadians)));
+            MakeCurve(points, center, offsetRadians, (float) Math.PI / 2, radius, DefaultCurveResolution, true);
 
             Vertices p = new Vertices(points.ToArray());
             Vector2 v = PerspectiveFinder.GetOffsetVector();
