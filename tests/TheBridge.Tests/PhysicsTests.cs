@@ -84,6 +84,26 @@ namespace TheBridge.Tests
         }
 
         [Fact]
+        public void ABallBeyondAPiecesSharedEdgeIsNotPushedThroughThePolygon()
+        {
+            // A square with its lower right corner cut off, split along its diagonal into two pieces; the ball
+            // sits in the cut corner, inside the upper piece's box but beyond the diagonal they share, and only falls.
+            World world = NewWorld();
+            Body floor = BodyFactory.CreateBody(world, Vector2.Zero, GravityPlane.Normal);
+            floor.CreateFixture(new PolygonShape(new Vertices(new Vector2(0, 0), new Vector2(200, 0), new Vector2(0, 200)), 1));
+            floor.CreateFixture(new PolygonShape(new Vertices(new Vector2(200, 0), new Vector2(150, 150), new Vector2(0, 200)), 1));
+            Body ball = BodyFactory.CreateBody(world, new Vector2(190, 190), GravityPlane.Normal);
+            ball.BodyType = BodyType.Dynamic;
+            ball.CreateFixture(new CircleShape(15, 1));
+
+            Run(world, 5);
+
+            Assert.InRange(ball.Position.X, 189.9f, 190.1f);
+            Assert.InRange(ball.Position.Y, 190f, 193f);
+            Assert.False(Touches(ball, floor));
+        }
+
+        [Fact]
         public void AnInvertedBodyFallsUp()
         {
             World world = NewWorld();

@@ -97,11 +97,16 @@ namespace FarseerPhysics.Collision
             int face = 0;
             for (int i = 0; i < v.Count; i++)
             {
+                float s = Vector2.Dot(polygon.Normals[i], c - v[i]);
                 if (internalEdges != null && internalEdges[i])
                 {
+                    // A shared edge is no face, but a circle beyond it lies outside this piece.
+                    if (s > circle.Radius)
+                    {
+                        return;
+                    }
                     continue;
                 }
-                float s = Vector2.Dot(polygon.Normals[i], c - v[i]);
                 if (s > best)
                 {
                     best = s;
