@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using TheBridge.Cameras;
 using TheBridge.GameElements;
 using TheBridge.Input;
 using TheBridge.LevelObjects.Mechanics;
@@ -244,6 +245,34 @@ namespace TheBridge.Tests
             finally
             {
                 FinishLoading();
+                Guide.SimulateTrialMode = true;
+            }
+        }
+
+        [Fact]
+        public void InWorld4Level5TheVeilThatStopsThePhysicsWhenThePlayerFirstEntersItEndsAndThePlayerLands()
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                // a new game, as after clearing the saved data: the veil stops the world only the first time, and not once World 4 is won
+                LevelManager.Reset();
+                LevelTimesManager.Reset();
+                Player player = GameWorld.player;
+                Level level = Load(LevelTitle.World4Level5);
+                Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 15), "the player does not stand: " + player.state + " " + player.body.Position);
+
+                // turned up, the world drops the player up the tunnel into the control region under the ceiling
+                Assert.True(fixture.Hold(Controller.CustomRotateClockwise, () => level.physicsSimulator.Gravity[0].Y < -499, 15), "the world did not turn up");
+                Assert.True(fixture.StepUntil(() => VeilCameraOverride.IsActive, 10), "the player did not enter the veil: " + player.body.Position);
+                Vector2 stopped = player.body.Position;
+
+                Assert.True(fixture.StepUntil(() => !VeilCameraOverride.IsActive, 30), "the veil did not end");
+                Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 10), "the player did not land: " + player.state + " " + player.body.Position);
+                Assert.True(player.body.Position.Y < stopped.Y - 50, "the player did not fall on to the ceiling: " + stopped + " " + player.body.Position);
+            }
+            finally
+            {
                 Guide.SimulateTrialMode = true;
             }
         }

@@ -349,6 +349,7 @@ namespace TheBridge.Levels
             TextOverlayScreen.DrawWithEffect = false;
             base.Update();
             GameClock.Unpause();
+            VeilCameraOverride.Update();
 
             if (!TimeBacktracker.IsActive() && !VeilCameraOverride.IsActive)
             {
