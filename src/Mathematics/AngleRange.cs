@@ -5,7 +5,7 @@ namespace TheBridge.Mathematics
 {
     /// <summary>
     /// A set of arcs of angles (in <see cref="RotationHelper"/>'s convention). Each arc runs from its first angle
-    /// upwards to its second, across 2π if the second is smaller; either may lie outside [0, 2π).
+    /// upwards to its second, across 2π if the second is smaller; either may lie outside [0, 2π). With no arc, it holds every angle.
     /// </summary>
     internal class AngleRange
     {
@@ -34,7 +34,7 @@ namespace TheBridge.Mathematics
                 if (fromStart <= lengths[i])
                     return true;
             }
-            return false;
+            return starts.Count == 0;
         }
     }
 }

@@ -9,6 +9,7 @@ using TheBridge.GameElements;
 using TheBridge.Input;
 using TheBridge.LevelObjects.Mechanics;
 using TheBridge.LevelObjects.Mechanics.Enums;
+using TheBridge.LevelObjects.Platforms.Death;
 using TheBridge.Levels;
 using TheBridge.Levels.Hub;
 using TheBridge.Levels.Enums;
@@ -270,6 +271,29 @@ namespace TheBridge.Tests
                 Assert.True(fixture.StepUntil(() => !VeilCameraOverride.IsActive, 30), "the veil did not end");
                 Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 10), "the player did not land: " + player.state + " " + player.body.Position);
                 Assert.True(player.body.Position.Y < stopped.Y - 50, "the player did not fall on to the ceiling: " + stopped + " " + player.body.Position);
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+            }
+        }
+
+        [Fact]
+        public void InWorld4Level5TheTriggerRegionSwapsTheBallOntoTheRightPartsWhoseTunnelLeadsItOntoTheButtonThatUnlocksTheDoor()
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                Player player = GameWorld.player;
+                Level level = Load(LevelTitle.World4Level5);
+                Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 15), "the player does not stand: " + player.state + " " + player.body.Position);
+                Goal goal = level.LevelObjects.OfType<Goal>().Single();
+                DeathBall ball = level.DynamicBodies.OfType<DeathBall>().Single();
+                Assert.False(goal.IsOpen);
+
+                // turned down, the world sends the ball along the ceiling through the region that swaps it onto the right parts
+                Assert.True(fixture.Hold(Controller.CustomRotateCounterClockwise, () => level.physicsSimulator.Gravity[0].Y > 499, 15), "the world did not turn down");
+                Assert.True(fixture.StepUntil(() => goal.IsOpen, 10), "the ball did not press the button: " + ball.body.Position);
             }
             finally
             {
