@@ -162,7 +162,8 @@ namespace TheBridge.Tests
                 Start();
                 Assert.True(GameWorld.HasWonGame);
 
-                Level hallway = Load(LevelTitle.World1Hub);
+                // the start resumes at World 1's hallway (loading another copy under it would leave the player in one no frame updates)
+                Level hallway = GameWorld.player.level;
                 DarkLevelsUnlocker hypercube = hallway.LevelObjects.OfType<DarkLevelsUnlocker>().Single();
                 GameWorld.player.body.Position = CubePosition(hypercube);
                 GameWorld.player.body.LinearVelocity = Vector2.Zero;
