@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using TheBridge.Clock;
 using TheBridge.GameElements;
+using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.Levels;
 using TheBridge.Levels.Enums;
 using TheBridge.Screens;
@@ -133,12 +136,18 @@ namespace TheBridge.Tests
             GameWorld.player.level = null;
             Level level = LevelManager.SwitchToLevelWithoutLoader(title).ThisAsLevel;
             GameWorld.player.level = level;
+            Placed = level.DynamicBodies.Where(b => b.body != null).ToDictionary(b => b, b => b.body.Position);
             level.DoInitialPhysicsIterations();
             LevelManager.LoadAllImageAssetsForLevel(title);
             GameWorld.screens.Insert(0, level);
             GameWorld.player.StartDrawing();
             return level;
         }
+
+        /// <summary>
+        /// Where the last level loaded put its moving bodies, before its first physics iterations.
+        /// </summary>
+        internal Dictionary<DynamicBody, Vector2> Placed;
 
         /// <summary>
         /// The screen on top, or null.

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using FarseerPhysics.Collision;
+using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -9,7 +11,9 @@ using TheBridge.GameElements;
 using TheBridge.Input;
 using TheBridge.LevelObjects.Mechanics;
 using TheBridge.LevelObjects.Mechanics.Enums;
+using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.LevelObjects.Platforms.Death;
+using TheBridge.LevelObjects.Platforms.Standard;
 using TheBridge.Levels;
 using TheBridge.Levels.Hub;
 using TheBridge.Levels.Enums;
@@ -61,6 +65,7 @@ namespace TheBridge.Tests
             { LevelTitle.World3Level3, "W2L5TopCollide, W2L5RightCollide: the player falls" },
             { LevelTitle.World3Level6, "semip75_178_collide, semip75_178_2_collide (made from their names): the player slides between them" },
             { LevelTitle.World4Level1, "W4LABackground1: the key falls off" },
+            { LevelTitle.World4Level2, "W3L1Piece1: the death ball falls off" },
             { LevelTitle.World4Level3, "W4L6GlobalBackground, W4L6MiddleBackground: the player falls" },
         };
 
@@ -104,6 +109,25 @@ namespace TheBridge.Tests
                 fixture.StepUntil(() => false, 1);
                 Assert.True(player.state == rest && Vector2.Distance(stood, player.body.Position) < 2, "did not stay standing: " + player.state + " " + player.body.Position);
                 Assert.DoesNotContain(GameWorld.screens, s => s is LevelOverScreen);
+
+                // No block, ball or key starts inside a static piece that it collides with, or has since left the level's pieces.
+                List<PhysicalBody> pieces = level.PhysicalBodies.Where(p => p.body != null && p.body.IsStatic).ToList();
+                float left = float.MaxValue, top = float.MaxValue, right = float.MinValue, bottom = float.MinValue;
+                foreach (Fixture piece in pieces.SelectMany(p => p.body.FixtureList))
+                {
+                    piece.GetAABB(out AABB box, 0);
+                    left = Math.Min(left, box.LowerBound.X); top = Math.Min(top, box.LowerBound.Y);
+                    right = Math.Max(right, box.UpperBound.X); bottom = Math.Max(bottom, box.UpperBound.Y);
+                }
+                foreach (DynamicBody moving in level.DynamicBodies.Where(b => (b is Block || b is Key) && b.body != null))
+                {
+                    Vector2 placed = fixture.Placed[moving];
+                    PhysicalBody inside = pieces.FirstOrDefault(p => p.body.FixtureList.Any(f =>
+                        CollisionFilter.ShouldCollide(f, moving.body.FixtureList[0]) && f.Shape.TestPoint(ref p.body.Xf, ref placed)));
+                    Assert.True(inside == null, moving.GetType().Name + " placed at " + placed + " inside " + (inside as Platform)?.collideImage + " at " + inside?.body.Position);
+                    Vector2 now = moving.body.Position;
+                    Assert.True(now.X > left && now.X < right && now.Y > top && now.Y < bottom, moving.GetType().Name + " placed at " + placed + " has left the level: " + now);
+                }
             }
             finally
             {

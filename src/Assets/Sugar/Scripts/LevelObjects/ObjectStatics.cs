@@ -311,10 +311,13 @@ namespace TheBridge.LevelObjects {
             // World1Level2's middle row: the pieces at x 120, 320, 540.1 and 740.1 stand 200 apart from the left wall's face at x 20,
             // and the Block's ends (Length 245, stops at y 645 and 355) stop at y 400 and 600, the row's faces
             verts[(int) ImageType.BlockCollide] = MakeBox(200, 200);
-            verts[(int) ImageType.spline178_collide] = MakeBox(178, 712);
-            verts[(int) ImageType.spline178_4_collide] = verts[(int) ImageType.spline178_collide];
-            verts[(int) ImageType.spline178_2_collide] = MakeBox(712, 178);
-            verts[(int) ImageType.spline178_3_collide] = verts[(int) ImageType.spline178_2_collide];
+            // the walls of the 178 grid's rooms (left, right, top, bottom), 712 long, their inner face on their position's line:
+            // World3Level2's death balls, placed at y 920.3 and 148.6, rest on its floor at y 979 and its ceiling at y 89, and
+            // World3Level5's key at (251.25, 959.77) on its floor at y 979, which reaches x 178, where its corner ends
+            verts[(int) ImageType.spline178_collide] = MakeBox(178, 712, new Vector2(-89, 0));
+            verts[(int) ImageType.spline178_4_collide] = MakeBox(178, 712, new Vector2(89, 0));
+            verts[(int) ImageType.spline178_2_collide] = MakeBox(712, 178, new Vector2(0, -89));
+            verts[(int) ImageType.spline178_3_collide] = MakeBox(712, 178, new Vector2(0, 89));
             verts[(int) ImageType.Platform_400_20_Collide] = MakeBox(400, 20);
             verts[(int) ImageType.Platform_170_20_Collide] = MakeBox(170, 20);
             verts[(int) ImageType.PlatformHorzCollide] = MakeBox(360, 20);
@@ -326,19 +329,22 @@ namespace TheBridge.LevelObjects {
             // blocks: as wide as a bar, as long as twice the Block's length
             verts[(int) ImageType.W1L2BlockCollide] = MakeBox(20, 490);
             verts[(int) ImageType.BasementBlockBackground] = MakeBox(20, 216);
-            verts[(int) ImageType.W4LDBlockCollide] = MakeBox(20, 564);
+            // World4Level6's block slides along x in the 30.2 high slot that its huggers leave at y 1251.88..1282.08; it starts at x 688.015
+            // (1088.985 in the dark worlds), where its end abuts the left permablock's face at x 413 (the right one's at x 1364)
+            verts[(int) ImageType.W4LDBlockCollide] = MakeBox(550, 30);
 
-            // quarter discs filling a cell on the side of QuarterCircle1..4 (top right, bottom right, bottom left, top left);
-            // the quarterCircle178 pieces stand on a room's corner and fill it outside a quarter circle of radius 178 centred 178 from
-            // it diagonally into the room: World2Level1's right wall face (x 1103.6), its end (y 267) and floor top (y 445) are each 178
-            // from its PlayerRetentionRegion's centre (925.6, 267), its left wall face (x 142.4) and ceiling (y 178) 178 from (320.4, 356)
+            // the corners on the side of QuarterCircle1..4 (top right, bottom right, bottom left, top left) stand on a room's corner and
+            // fill it outside a quarter circle of radius 178 centred 178 from it diagonally into the room: World2Level1's right wall face
+            // (x 1103.6), its end (y 267) and floor top (y 445) are each 178 from its PlayerRetentionRegion's centre (925.6, 267), its left
+            // wall face (x 142.4) and ceiling (y 178) 178 from (320.4, 356); World3Level2's, World3Level4's and World3Level5's corners are
+            // 178 from their turning points ((267, 267), (801, 267), (1335, 267), ...) on their walls' inner faces, as are World1Level4's
             ImageType[] quarters = {ImageType.quarterCircle178_collide, ImageType.quarterCircle178_2_collide, ImageType.quarterCircle178_3_collide, ImageType.quarterCircle178_4_collide};
             ImageType[] squareQuarters = {ImageType.quarterSqCircle_collide, ImageType.quarterSqCircle_2_collide, ImageType.quarterSqCircle_3_collide, ImageType.quarterSqCircle_4_collide};
             for (int i = 0; i < 4; i++) {
                 float offset = (float) Math.PI * ((4 - i) % 4) / 2;
                 float mid = offset + (float) Math.PI / 4;
-                verts[(int) squareQuarters[i]] = MakeSector(-125.865f * new Vector2((float) Math.Cos(mid), -(float) Math.Sin(mid)), offset, (float) Math.PI / 2, 178);
                 verts[(int) quarters[i]] = MakeCorner(-251.73f * new Vector2((float) Math.Cos(mid), -(float) Math.Sin(mid)), offset, 178);
+                verts[(int) squareQuarters[i]] = verts[(int) quarters[i]];
             }
 
             // half discs and three quarter half discs across a cell, on the side of TubeHalfCircle1/2 and SplineP75_1/2
@@ -373,6 +379,14 @@ namespace TheBridge.LevelObjects {
 
         private static Vertices MakeBox(float width, float height) {
             return new Vertices(new Vector2[] {new Vector2(-width / 2, -height / 2), new Vector2(width / 2, -height / 2), new Vector2(width / 2, height / 2), new Vector2(-width / 2, height / 2)});
+        }
+
+        // Off its position, as MakeSector.
+        private static Vertices MakeBox(float width, float height, Vector2 center) {
+            Vertices p = MakeBox(width, height);
+            Vector2 v = center + PerspectiveFinder.GetOffsetVector();
+            p.Translate(ref v);
+            return p;
         }
 
         // its ends slope down at 30 degrees, so that the player walks on from one piece of ground to the next
