@@ -84,6 +84,17 @@ namespace TheBridge.Tests
             return fixture.Load(title);
         }
 
+        /// <summary>
+        /// Puts the level in the game and waits until the player is drawn in and stands.
+        /// </summary>
+        private Level LoadStanding(LevelTitle title)
+        {
+            Level level = Load(title);
+            Player player = GameWorld.player;
+            Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 15), "the player does not stand: " + player.state + " " + player.body.Position);
+            return level;
+        }
+
         [Theory]
         [MemberData(nameof(Titles))]
         public void EveryLevelLoadsAndRunsForTwoSecondsOfGameTime(string titleName)
@@ -217,8 +228,7 @@ namespace TheBridge.Tests
                     LevelManager.RecordWinLevel(title);
                 }
                 Player player = GameWorld.player;
-                Load(LevelTitle.World2Level4);
-                Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 15), "the player does not stand: " + player.state + " " + player.body.Position);
+                LoadStanding(LevelTitle.World2Level4);
 
                 Goal goal = player.level.LevelObjects.OfType<Goal>().Single();
                 Assert.True(fixture.Hold(Controller.CustomWalkRight, () => player.body.Position.X >= goal.position.X, 15), "the player did not walk to the goal: " + player.body.Position + " " + player.state);
@@ -241,9 +251,8 @@ namespace TheBridge.Tests
             {
                 LevelTimesManager.Reset();
                 Player player = GameWorld.player;
-                Level level = Load(LevelTitle.World1Level2);
+                Level level = LoadStanding(LevelTitle.World1Level2);
                 Vector2[] gravity = level.physicsSimulator.Gravity;
-                Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 15), "the player does not stand: " + player.state + " " + player.body.Position);
                 Func<string> where = () => player.body.Position + " " + player.state + " gravity " + gravity[0];
 
                 // Up: the block slides up out of the lower corridor and the player lands under the middle row, then walks
@@ -284,8 +293,7 @@ namespace TheBridge.Tests
                 LevelManager.Reset();
                 LevelTimesManager.Reset();
                 Player player = GameWorld.player;
-                Level level = Load(LevelTitle.World4Level5);
-                Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 15), "the player does not stand: " + player.state + " " + player.body.Position);
+                Level level = LoadStanding(LevelTitle.World4Level5);
 
                 // turned up, the world drops the player up the tunnel into the control region under the ceiling
                 Assert.True(fixture.Hold(Controller.CustomRotateClockwise, () => level.physicsSimulator.Gravity[0].Y < -499, 15), "the world did not turn up");
@@ -308,9 +316,7 @@ namespace TheBridge.Tests
             Guide.SimulateTrialMode = false;
             try
             {
-                Player player = GameWorld.player;
-                Level level = Load(LevelTitle.World4Level5);
-                Assert.True(fixture.StepUntil(() => player.state == PlayerState.Idle, 15), "the player does not stand: " + player.state + " " + player.body.Position);
+                Level level = LoadStanding(LevelTitle.World4Level5);
                 Goal goal = level.LevelObjects.OfType<Goal>().Single();
                 DeathBall ball = level.DynamicBodies.OfType<DeathBall>().Single();
                 Assert.False(goal.IsOpen);
