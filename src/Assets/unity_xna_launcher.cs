@@ -182,7 +182,8 @@ public class XNALauncher : MonoBehaviour {
 			
 			bool sharedMaterial = (i != 0 && prev.Texture2D != null && prev.Texture2D.UnityTexture == call.Texture2D.UnityTexture) 
 				&& texture.UnityTexture.wrapMode == mode
-				&& prev.Color == call.Color;
+				&& prev.Color == call.Color
+				&& prev.Camera == call.Camera;
 			
 			if (!sharedMaterial) {
 				DrawTheMesh(prevCamera);
@@ -262,6 +263,10 @@ public class XNALauncher : MonoBehaviour {
 					uv0.y -= uvshift / scale;
 					uv2.y -= uvshift / scale;
 				}
+			}
+			
+			if (vertIndex + 4 > vertArray.Length || triIndex + 6 > triArray.Length) {
+				DrawTheMesh(prevCamera);
 			}
 			
 			if (flipX) {
