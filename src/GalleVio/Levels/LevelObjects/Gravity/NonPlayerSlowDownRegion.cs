@@ -94,7 +94,7 @@ namespace TheBridge.LevelObjects.Gravity
                     {
                         if (chain.connectingBody != null && chain.connectingBody is Key)
                         {
-                            break;
+                            continue;
                         }
                         for (int k = 0; k < chain.links.Length; k++)
                         {
