@@ -260,7 +260,7 @@ namespace TheBridge.LevelObjects.PhysicalObjects
             JointFactory.CreateFixedRevoluteJoint(
                                    this.level.physicsSimulator,
                                         torso[torso.Length - 1],
-                                       new Vector2(0, 12.5f),
+                                       new Vector2(0, -12.5f),
                                        worldAttachPointB);
 
             for (int i = 1; i < torso.Length; ++i)
@@ -420,6 +420,7 @@ namespace TheBridge.LevelObjects.PhysicalObjects
             }
 
             Transparency = 1;
+            Enable();
             previouslyBacktracking = false;
         }
 
@@ -427,8 +428,9 @@ namespace TheBridge.LevelObjects.PhysicalObjects
         {
             base.Update();
             MaintainVortexForces();
+            bool wasBacktracking = previouslyBacktracking;
             MaintainPreviousStates();
-            if (this.level is HubWorld)
+            if (this.level is HubWorld && connectingBody != null)
             {
                 if (!previouslyInRange && level.camera.IsInRange(connectingBody.body.Position))
                 {
@@ -445,7 +447,7 @@ namespace TheBridge.LevelObjects.PhysicalObjects
             // BACKTRACKING
             if (!TimeBacktracker.IsActive())
             {
-                if (previouslyBacktracking)
+                if (wasBacktracking)
                 {
                     for (int i = 0; i < links.Length; i++)
                     {
@@ -459,7 +461,7 @@ namespace TheBridge.LevelObjects.PhysicalObjects
             }
             else
             {
-                if (!previouslyBacktracking)
+                if (!wasBacktracking)
                     for (int i = 0; i < links.Length; i++)
                         links[i].Body.Enabled = false;
 
