@@ -486,6 +486,38 @@ namespace TheBridge.Input
 					packet &= 4294967287U;
 				}
 			}
+			else
+			{
+				bool containsGoBack = false;
+				if (UnityEngine.Input.GetKey(UnityEngine.KeyCode.Escape))
+				{
+					containsGoBack = true;
+					if (!previousGoBack)
+					{
+						packet |= 32U;
+						lastSelect = 0;
+						previousGoBack = true;
+						PCIntegrator.previouslyUsingTouchTile = false;
+						PCIntegrator.HasEverTilted = false;
+					}
+				}
+				if (!containsGoBack)
+					previousGoBack = false;
+				bool containsPause = false;
+				if (UnityEngine.Input.GetKey(UnityEngine.KeyCode.Escape) && !GameElements.GameWorld.screens.IsPaused && !GameElements.GameWorld.screens.ContainsPauseScreen())
+				{
+					containsPause = true;
+					if (!previousPause)
+					{
+						packet |= 1024U;
+						previousPause = true;
+						PCIntegrator.previouslyUsingTouchTile = false;
+						PCIntegrator.HasEverTilted = false;
+					}
+				}
+				if (!containsPause)
+					previousPause = false;
+			}
 			if (previousPacket != packet)
 				HasMadeInput = true;
 			previousPacket = packet;
