@@ -282,7 +282,7 @@ namespace TheBridge.LevelObjects.Platforms.Death
             return false;
         }
 
-        bool ContainsPoint(Vector2 point) { return (body.Position + drawOffset - point).LengthSquared() <= 3600 * scale * scale * scale; }
+        bool ContainsPoint(Vector2 point) { return (body.Position + drawOffset - point).LengthSquared() <= 3600 * scale * scale; }
 
         public override void Draw()
         {
