@@ -266,7 +266,7 @@ namespace TheBridge.LevelObjects.Mechanics
                         continue;
                     }
                     if (drop.RemovedTime != -1 || drop.CreatedDuringBacktracking) continue;
-                    if (!levelBounds.Contains(ref drop.Position)) continue;
+                    if (levelBounds != null && !levelBounds.Contains(ref drop.Position)) continue;
 
                     Fixture fixture = personalPhysicsSimulator.TestPoint(ref drop.Position);
 
@@ -292,6 +292,7 @@ namespace TheBridge.LevelObjects.Mechanics
                 if (activeDrops[i].ShouldRecycleDrop())
                 {
                     deadDrops.Push(activeDrops[i]);
+                    testPointDrops.Remove(activeDrops[i]);
                     activeDrops.RemoveAt(i);
                     if (GameWorld.IsRunningSmoothly())
                         nextAddTime -= timeBetweenDrops;
