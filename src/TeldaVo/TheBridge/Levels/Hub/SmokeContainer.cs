@@ -45,7 +45,7 @@ namespace TheBridge.Levels.Hub
             deadSmoke = new Stack<Smoke>(5000);
             finishedSmoke = new Stack<Smoke>(5000);
             for (int i = 0; i < 800; i++)
-                deadSmoke.Push(new Smoke(Vector2.Zero, 0, 0, LayerDepth, 0, 0, 0));
+                deadSmoke.Push(new Smoke(Vector2.Zero, 0, 0, LayerDepth, gravityPlaneIndex, 0, 0));
 
             downAngles = new AngleRange();
             downAngles.Add(3.2986722f, 6.126106f);
