@@ -38,7 +38,7 @@ namespace TheBridge.Cameras
         {
             if (GameClock.Now >= launchTime)
             {
-                return Math.Max(0, value * MathHelper.SmoothStep(0, 1, MathHelper.Clamp((ShakeTime - GameClock.Now + launchTime) / (float)ShakeTime, 0, 1)));
+                return value * MathHelper.SmoothStep(0, 1, MathHelper.Clamp((ShakeTime - GameClock.Now + launchTime) / (float)ShakeTime, 0, 1));
             }
             return 0;
         }
