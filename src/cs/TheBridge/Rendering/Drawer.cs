@@ -536,10 +536,7 @@ namespace TheBridge.Rendering
         {
             if (scale.X <= 0 || scale.Y <= 0 || color.A == 0) { return; }
 
-            if (StringManager.CurrentLanguageIsRomance())
-            {
-                GameWorld.spriteBatch.DrawString(font, text, position * ScreenRatio + GetWideScreenOffset(false), color, rotation, origin, scale * ScreenRatio * FontUpscale, spriteEffects, layerDepth);
-            }
+            GameWorld.spriteBatch.DrawString(font, text, position * ScreenRatio + GetWideScreenOffset(false), color, rotation, origin, scale * ScreenRatio * FontUpscale, spriteEffects, layerDepth);
         }
 
         public static void DrawStringBold(string text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects spriteEffects, float layerDepth)
