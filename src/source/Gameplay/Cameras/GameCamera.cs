@@ -625,7 +625,7 @@ namespace TheBridge.Cameras
                 {
                     t = MathHelper.Clamp((Scale - 1) / 1.5f, 0, 1);
                 }
-                setPosition = (Position * t) + (AABBCenter * (1 - t));
+                setPosition = (setPosition * t) + (AABBCenter * (1 - t));
             }
         }
 
