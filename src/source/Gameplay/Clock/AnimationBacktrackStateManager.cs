@@ -115,7 +115,7 @@ namespace TheBridge.Clock
                 StatesCount--;
             }
 
-            if (States != null && States.TimeStamp < GameClock.BacktrackNow)
+            if (States != null && States.TimeStamp <= GameClock.BacktrackNow)
             {
                 shouldSet = true;
                 last = States;
