@@ -77,7 +77,7 @@ namespace TheBridge.Clock
                 Trash = last;
             }
 
-            if (States != null && States.TimeStamp < GameClock.BacktrackNow)
+            if (States != null && States.TimeStamp <= GameClock.BacktrackNow)
             {
                 shouldSet = true;
                 last = States;
