@@ -94,10 +94,20 @@ namespace TheBridge.LevelObjects.PhysicalObjects
                     this.body.FixtureList[i].GetAABB(out aabb, 0);
 
                     if (this.boundingBox.X > aabb.Center.X - aabb.Extents.X)
-                        this.boundingBox.X = (int)(aabb.Center.X - aabb.Extents.X);
+                    {
+                        int newX = (int)(aabb.Center.X - aabb.Extents.X);
+                        if (i > 0)
+                            this.boundingBox.Width += this.boundingBox.X - newX;
+                        this.boundingBox.X = newX;
+                    }
 
                     if (this.boundingBox.Y > aabb.Center.Y - aabb.Extents.Y)
-                        this.boundingBox.Y = (int)(aabb.Center.Y - aabb.Extents.Y);
+                    {
+                        int newY = (int)(aabb.Center.Y - aabb.Extents.Y);
+                        if (i > 0)
+                            this.boundingBox.Height += this.boundingBox.Y - newY;
+                        this.boundingBox.Y = newY;
+                    }
 
                     if (this.boundingBox.X + this.boundingBox.Width < aabb.Center.X + aabb.Extents.X)
                         this.boundingBox.Width += (int)Math.Ceiling(aabb.Center.X + aabb.Extents.X - (this.boundingBox.X + this.boundingBox.Width));
