@@ -382,7 +382,7 @@ namespace TheBridge.LevelObjects.Gravity
         {
             Vector2 direction = point - Center;
             float p = 1;
-            if (velocity.X != 0 && velocity.Y != 0)
+            if (velocity.X != 0 || velocity.Y != 0)
             {
                 float velL = velocity.Length();
                 p = 250 * MathHelper.Clamp((velL - 50.0f) * .005f, 0, 1);
