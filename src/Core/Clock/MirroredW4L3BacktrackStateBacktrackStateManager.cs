@@ -63,7 +63,7 @@ namespace TheBridge.Clock {
 				temp.Next = Trash;
 				Trash = temp;
 			}
-			if (States != null && States.TimeStamp < GameClock.BacktrackNow) {
+			if (States != null && States.TimeStamp <= GameClock.BacktrackNow) {
 				flag = true;
 				temp = States;
 			}

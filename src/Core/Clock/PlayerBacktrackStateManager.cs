@@ -216,7 +216,7 @@ namespace TheBridge.Clock {
 				CommonTrash = tempState;
 				CommonStatesCount--;
 			}
-			if (CommonStates != null && CommonStates.TimeStamp < GameClock.BacktrackNow) {
+			if (CommonStates != null && CommonStates.TimeStamp <= GameClock.BacktrackNow) {
 				flag = true;
 				tempState = CommonStates;
 			}
@@ -227,7 +227,7 @@ namespace TheBridge.Clock {
 				uncommonTempState.Next = UncommonTrash;
 				UncommonTrash = uncommonTempState;
 			}
-			if (UncommonStates != null && UncommonStates.TimeStamp < GameClock.BacktrackNow) {
+			if (UncommonStates != null && UncommonStates.TimeStamp <= GameClock.BacktrackNow) {
 				tempFlag = true;
 				uncommonTempState = UncommonStates;
 			}
@@ -239,7 +239,7 @@ namespace TheBridge.Clock {
 				ActiveMovementTrash = activeTempState;
 				ActiveMovementStatesCount--;
 			}
-			if (ActiveMovementStates != null && ActiveMovementStates.TimeStamp < GameClock.BacktrackNow) {
+			if (ActiveMovementStates != null && ActiveMovementStates.TimeStamp <= GameClock.BacktrackNow) {
 				activeFlag = true;
 				activeTempState = ActiveMovementStates;
 			}

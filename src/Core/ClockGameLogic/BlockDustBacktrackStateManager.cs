@@ -83,7 +83,7 @@ namespace TheBridge.Clock
                 this.Trash = spliceState;
             }
 
-            if (this.States != null && this.States.TimeStamp < GameClock.BacktrackNow)
+            if (this.States != null && this.States.TimeStamp <= GameClock.BacktrackNow)
             {
                 splice = true;
                 spliceState = this.States;

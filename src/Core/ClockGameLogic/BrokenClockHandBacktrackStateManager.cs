@@ -106,7 +106,7 @@ namespace TheBridge.Clock
                 this.CommonTrash = spliceState;
             }
 
-            if (this.CommonStates != null && this.CommonStates.TimeStamp < GameClock.BacktrackNow)
+            if (this.CommonStates != null && this.CommonStates.TimeStamp <= GameClock.BacktrackNow)
             {
                 splice = true;
                 spliceState = this.CommonStates;
@@ -131,7 +131,7 @@ namespace TheBridge.Clock
                 this.UncommonTrash = otherSpliceState;
             }
 
-            if (this.UncommonStates != null && this.UncommonStates.TimeStamp < GameClock.BacktrackNow)
+            if (this.UncommonStates != null && this.UncommonStates.TimeStamp <= GameClock.BacktrackNow)
             {
                 otherSplice = true;
                 otherSpliceState = this.UncommonStates;

@@ -112,7 +112,7 @@ namespace TheBridge.Clock
                 this.Trash = spliceState;
             }
 
-            if (this.States != null && this.States.TimeStamp < GameClock.BacktrackNow) // If we've finished popping off states...
+            if (this.States != null && this.States.TimeStamp <= GameClock.BacktrackNow) // If we've finished popping off states...
             {
                 splice = true; // ...it's time to set the button to its backtrack state.
                 spliceState = this.States;

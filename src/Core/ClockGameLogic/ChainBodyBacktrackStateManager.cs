@@ -186,7 +186,7 @@ namespace TheBridge.Clock
                 this.StatesCount--;
             }
 
-            if (this.States != null && this.States.TimeStamp < GameClock.BacktrackNow) // If we've finished popping off states...
+            if (this.States != null && this.States.TimeStamp <= GameClock.BacktrackNow) // If we've finished popping off states...
             {
                 splice = true; // ...it's time to set the body to its backtrack state.
                 spliceState = this.States;

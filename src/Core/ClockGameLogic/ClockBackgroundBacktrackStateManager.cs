@@ -102,7 +102,7 @@ namespace TheBridge.Clock
                 this.Trash = spliceState;
             }
 
-            if (this.States != null && this.States.TimeStamp < GameClock.BacktrackNow)
+            if (this.States != null && this.States.TimeStamp <= GameClock.BacktrackNow)
             {
                 splice = true; // ...it's time to set the clock to its backtrack state.
                 spliceState = this.States;

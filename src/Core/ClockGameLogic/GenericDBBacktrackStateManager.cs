@@ -270,7 +270,7 @@ namespace TheBridge.Clock
                 this.CommonStatesCount--;
             }
 
-            if (this.CommonStates != null && this.CommonStates.TimeStamp < GameClock.BacktrackNow)
+            if (this.CommonStates != null && this.CommonStates.TimeStamp <= GameClock.BacktrackNow)
             {
                 splice = true;
                 spliceState = this.CommonStates;
@@ -286,7 +286,7 @@ namespace TheBridge.Clock
                 this.UncommonStatesCount--;
             }
 
-            if (this.UncommonStates != null && this.UncommonStates.TimeStamp < GameClock.BacktrackNow)
+            if (this.UncommonStates != null && this.UncommonStates.TimeStamp <= GameClock.BacktrackNow)
             {
                 otherSplice = true;
                 otherSpliceState = this.UncommonStates;

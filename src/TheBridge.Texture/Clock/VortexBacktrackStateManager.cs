@@ -66,7 +66,7 @@ namespace TheBridge.Clock
                 valueToUse.Next = Trash;
                 Trash = valueToUse;
             }
-            if (States != null && States.TimeStamp < GameClock.BacktrackNow)
+            if (States != null && States.TimeStamp <= GameClock.BacktrackNow)
             {
                 foundAvailableState = true;
                 valueToUse = States;

@@ -95,7 +95,7 @@ namespace TheBridge.Clock
                 Trash = removedStatesToAdd;
             }
 
-            if (States != null && States.TimeStamp < GameClock.BacktrackNow)
+            if (States != null && States.TimeStamp <= GameClock.BacktrackNow)
             {
                 changed = true;
                 removedStatesToAdd = States;

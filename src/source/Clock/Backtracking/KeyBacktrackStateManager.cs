@@ -174,7 +174,7 @@ namespace TheBridge.Clock
                 KeyTrash = removedKeyStatesToAdd;
             }
 
-            if (KeyStates != null && KeyStates.TimeStamp < GameClock.BacktrackNow)
+            if (KeyStates != null && KeyStates.TimeStamp <= GameClock.BacktrackNow)
             {
                 keyChanged = true;
                 removedKeyStatesToAdd = KeyStates;
@@ -189,7 +189,7 @@ namespace TheBridge.Clock
                 CommonTrash = removedGenericCommonStatesToAdd;
             }
 
-            if (CommonStates != null && CommonStates.TimeStamp < GameClock.BacktrackNow)
+            if (CommonStates != null && CommonStates.TimeStamp <= GameClock.BacktrackNow)
             {
                 genericCommonChanged = true;
                 removedGenericCommonStatesToAdd = CommonStates;
@@ -204,7 +204,7 @@ namespace TheBridge.Clock
                 UncommonTrash = removedGenericUncommonStatesToAdd;
             }
 
-            if (UncommonStates != null && UncommonStates.TimeStamp < GameClock.BacktrackNow)
+            if (UncommonStates != null && UncommonStates.TimeStamp <= GameClock.BacktrackNow)
             {
                 genericUncommonChanged = true;
                 removedGenericUncommonStatesToAdd = UncommonStates;
