@@ -331,6 +331,26 @@ namespace TheBridge.Tests
             }
         }
 
+        [Fact]
+        public void AChainHungBetweenTwoHooksHangsFromBothItsEnds()
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                // World3Level3's lower scenery chain runs from its first hook down and over to its second, at (40, 290)
+                Level level = Load(LevelTitle.World3Level3);
+                Chain chain = level.LevelObjects.OfType<Chain>().Single(c => c.LayerDepth == 0.921f);
+                fixture.StepUntil(() => false, 2);
+                Body last = chain.links[chain.links.Length - 1].Body;
+                Vector2 end = last.Position + Vector2.Transform(new Vector2(0, -12.5f), Matrix.CreateRotationZ(last.Rotation));
+                Assert.True(Vector2.Distance(end, new Vector2(40, 290)) < 3, "the chain's last link ends at " + end);
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+            }
+        }
+
         /// <summary>
         /// The next level goes on loading in the background: lets it start, pressing to continue, before another test plays.
         /// </summary>

@@ -178,6 +178,13 @@ namespace TheBridge.Tests
                         veilStates.Push();
                     }
 
+                    // rewound to the very time a state was stored at, that state is set, not the newer one just popped
+                    GameClock.BacktrackNow = 4000000;
+                    blockStates.PopAndSet();
+                    veilStates.PopAndSet();
+                    Assert.Equal(new Vector2(400, 0), block.body.Position);
+                    Assert.Equal(1f / 4, veil.AllFactor);
+
                     GameClock.BacktrackNow = 3500000;
                     blockStates.PopAndSet();
                     veilStates.PopAndSet();
