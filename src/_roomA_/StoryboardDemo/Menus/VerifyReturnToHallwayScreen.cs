@@ -392,7 +392,7 @@ namespace TheBridge.Screens
 			long time = DateTime.UtcNow.Ticks;
 			if (time >= StartTime)
 			{
-				return Math.Max(0, value * MathHelper.SmoothStep(0, 1, MathHelper.Clamp((float)(Duration - time + StartTime) / Duration, 0, 1)));
+				return value * MathHelper.SmoothStep(0, 1, MathHelper.Clamp((float)(Duration - time + StartTime) / Duration, 0, 1));
 			}
 
 			return 0;
