@@ -29,7 +29,7 @@ namespace TheBridge.Levels
     {
         private const float FadedOutTransparency = 0.3f;
 
-        private readonly MirroredW2L2BacktrackStateBacktrackStateManager previousStates;
+        private readonly MirroredW2L2BacktrackStateManager previousStates;
 
         public float ButtonTransparencyTarget;
         public float DeathBallTransparencyTarget;
@@ -118,7 +118,7 @@ namespace TheBridge.Levels
             background = new BackgroundManager(this, ImageType.BackgroundRuins);
 
             if (GameWorld.EnableDarkWorlds)
-                previousStates = new MirroredW2L2BacktrackStateBacktrackStateManager(this);
+                previousStates = new MirroredW2L2BacktrackStateManager(this);
 
             AddGoal();
             SetPlayerSpawnPoint();

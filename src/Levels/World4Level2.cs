@@ -26,7 +26,7 @@ namespace TheBridge.Levels
     class World4Level2 : LevelBase
     {
         public const float FadedOutTransparency = 0.3f;
-        readonly MirroredW4L2BacktrackStateBacktrackStateManager previousStates;
+        readonly MirroredW4L2BacktrackStateManager previousStates;
 
         public int MirroredModeConfiguration = 0;
 
@@ -119,7 +119,7 @@ namespace TheBridge.Levels
 
             if (GameWorld.EnableDarkWorlds)
             {
-                previousStates = new MirroredW4L2BacktrackStateBacktrackStateManager(this);
+                previousStates = new MirroredW4L2BacktrackStateManager(this);
             }
 
             AddGoal();

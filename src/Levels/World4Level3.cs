@@ -29,7 +29,7 @@ namespace TheBridge.Levels
         public Goal goal;
         List<PhysicalBody> mirroredSpecialPlatforms;
         Platform sCurve;
-        readonly MirroredW4L3BacktrackStateBacktrackStateManager previousStates;
+        readonly MirroredW4L3BacktrackStateManager previousStates;
         public GravityPlaneController gravityPlaneController;
         public Chain mirroredChain;
         public Key mirroredKey;
@@ -89,7 +89,7 @@ namespace TheBridge.Levels
             background = new BackgroundManager(this, ImageType.BackgroundSea);
             if(GameWorld.EnableDarkWorlds)
             {
-                previousStates = new MirroredW4L3BacktrackStateBacktrackStateManager(this);
+                previousStates = new MirroredW4L3BacktrackStateManager(this);
             }
             alternatePhysicsSimulator = new World(physicsSimulator.Gravity);
             AddGoal();

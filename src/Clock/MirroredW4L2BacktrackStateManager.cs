@@ -6,12 +6,12 @@ namespace TheBridge.Clock {
 	using TheBridge.LevelObjects.Mechanics.Enums;
 	using TheBridge.LevelObjects.Gravity;
 
-	internal class MirroredW4L2BacktrackStateBacktrackStateManager: IBacktrackStateManager {
+	internal class MirroredW4L2BacktrackStateManager: IBacktrackStateManager {
 		public MirroredW4L2BacktrackState States;
 		public MirroredW4L2BacktrackState Trash;
 		public World4Level2 level;
 
-		public MirroredW4L2BacktrackStateBacktrackStateManager(World4Level2 level) {
+		public MirroredW4L2BacktrackStateManager(World4Level2 level) {
 			this.level = level;
 		}
 

@@ -6,12 +6,12 @@ namespace TheBridge.Clock {
 	using TheBridge.LevelObjects.Mechanics.Enums;
 	using TheBridge.LevelObjects.Gravity;
 
-	internal class MirroredW4L3BacktrackStateBacktrackStateManager: IBacktrackStateManager {
+	internal class MirroredW4L3BacktrackStateManager: IBacktrackStateManager {
 		public MirroredW4L3BacktrackState States;
 		public MirroredW4L3BacktrackState Trash;
 		public World4Level3 level;
 
-		public MirroredW4L3BacktrackStateBacktrackStateManager(World4Level3 level) {
+		public MirroredW4L3BacktrackStateManager(World4Level3 level) {
 			this.level = level;
 		}
 

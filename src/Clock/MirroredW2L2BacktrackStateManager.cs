@@ -6,12 +6,12 @@ namespace TheBridge.Clock {
 	using TheBridge.LevelObjects.Mechanics.Enums;
 	using TheBridge.LevelObjects.Gravity;
 
-	internal class MirroredW2L2BacktrackStateBacktrackStateManager: IBacktrackStateManager {
+	internal class MirroredW2L2BacktrackStateManager: IBacktrackStateManager {
 		public MirroredW2L2BacktrackState States;
 		public MirroredW2L2BacktrackState Trash;
 		public World2Level2 level;
 
-		public MirroredW2L2BacktrackStateBacktrackStateManager(World2Level2 level) {
+		public MirroredW2L2BacktrackStateManager(World2Level2 level) {
 			this.level = level;
 		}
 
