@@ -11,8 +11,8 @@ namespace TheBridge.Rendering
     // on demand into the level's content (or beforehand by the hub's content collections and the screens).
     internal static class TextureStatic
     {
-        // One slot per ImageType; the generated pieces also name slots by SpriteID and SpriteSet.
-        private static readonly int ImageTypeCount = Math.Max(SlotCount(typeof(ImageType)), Math.Max(SlotCount(typeof(SpriteID)), SlotCount(typeof(SpriteSet))));
+        // One slot per ImageType.
+        private static readonly int ImageTypeCount = SlotCount(typeof(ImageType));
         private static readonly int SpriteSheetCount = SlotCount(typeof(SpriteSheetIdentifier));
 
         public static SpriteData[][] Sprites = new SpriteData[ImageTypeCount][];
