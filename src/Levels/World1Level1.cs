@@ -211,10 +211,10 @@ namespace TheBridge.Levels
 			this.LevelObjects.Add( new SingleImageScenery( this, 0.95080F, ImageType.W1L1Overlay8, new Vector2( 781F - 159, 1326F + 88 ), 0F, 1.25F ) );
 			this.LevelObjects.Add( new SingleImageScenery( this, 0.95090F, ImageType.W1L1Overlay9, new Vector2( 1590F - 182.95F, 1277F + 87.65F ), 0F, 1.25f ) );
 
-			AngleRange DganmasRight = new AngleRange();
-			DganmasRight.Add( (float) MathHelper.ToRadians( 360 - 142.875f ), (float) MathHelper.ToRadians( 360 - 37.125f ) );
-			AngleRange DganmasLeft = new AngleRange();
-			DganmasLeft.Add( (float) MathHelper.ToRadians( 360 - 112.5f ), (float) MathHelper.ToRadians( 360 - 67.5f ) );
+			AngleRange TriggerAnglesRight = new AngleRange();
+			TriggerAnglesRight.Add( (float) MathHelper.ToRadians( 360 - 142.875f ), (float) MathHelper.ToRadians( 360 - 37.125f ) );
+			AngleRange TriggerAnglesLeft = new AngleRange();
+			TriggerAnglesLeft.Add( (float) MathHelper.ToRadians( 360 - 112.5f ), (float) MathHelper.ToRadians( 360 - 67.5f ) );
 			AngleRange UpperCornerShadowIgnore = new AngleRange();
 			UpperCornerShadowIgnore.Add( (float) MathHelper.ToRadians( 13.5f ), (float) MathHelper.ToRadians( 180 ) );
 
@@ -245,22 +245,22 @@ namespace TheBridge.Levels
 			this.LevelObjects.Add( new EscherianTriggerRegion(this, vertices2, new Vector2(100, 830), horizontalPlatforms, verticlePlatforms, 0.12f ) );
 
 			this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices4, new Vector2( 275, 780 ), horizontalPlatforms, verticlePlatforms, 0.12f, false, true ) );
-				this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 262.5F, 830 ), horizontalPlatforms, verticlePlatforms, 0.12f, false, DganmasRight ) );
+				this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 262.5F, 830 ), horizontalPlatforms, verticlePlatforms, 0.12f, false, TriggerAnglesRight ) );
 			this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices4, new Vector2( 325, 780 ), horizontalPlatforms, verticlePlatforms, 0.8F, false, true ) );
 			if( GameWorld.EnableDarkWorlds )
 			{
-				this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 337.5F, 830 ), horizontalPlatforms, verticlePlatforms, 0.8F, false, DganmasLeft ) );
+				this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 337.5F, 830 ), horizontalPlatforms, verticlePlatforms, 0.8F, false, TriggerAnglesLeft ) );
 			}
-			this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 337.5F, 830 ), horizontalPlatforms, verticlePlatforms, 0.8F, true, DganmasRight ) );
+			this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 337.5F, 830 ), horizontalPlatforms, verticlePlatforms, 0.8F, true, TriggerAnglesRight ) );
 			this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices4, new Vector2( 475, 780 ), horizontalPlatforms, verticlePlatforms, 0.8F, false, true ) );
 			if( GameWorld.EnableDarkWorlds )
 			{
-				this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 462.5F, 830 ), horizontalPlatforms, verticlePlatforms, 0.8F, false, DganmasLeft ) );
+				this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 462.5F, 830 ), horizontalPlatforms, verticlePlatforms, 0.8F, false, TriggerAnglesLeft ) );
 			}
-			this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 462.5F, 830 ), horizontalPlatforms, verticlePlatforms, 0.8F, true, DganmasRight ) );
+			this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 462.5F, 830 ), horizontalPlatforms, verticlePlatforms, 0.8F, true, TriggerAnglesRight ) );
 			this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices4, new Vector2( 525, 780 ), horizontalPlatforms, verticlePlatforms, 0.12F, false, true ) );
-			this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 537.5F, 830 ), horizontalPlatforms, verticlePlatforms, 0.12F, false, DganmasRight ) );
-			this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 650, 830 ), horizontalPlatforms, verticlePlatforms, 0.12F, false, DganmasRight ) );
+			this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 537.5F, 830 ), horizontalPlatforms, verticlePlatforms, 0.12F, false, TriggerAnglesRight ) );
+			this.LevelObjects.Add( new EscherianTriggerRegion( this, vertices5, new Vector2( 650, 830 ), horizontalPlatforms, verticlePlatforms, 0.12F, false, TriggerAnglesRight ) );
 
 
 			this.LevelObjects.Add( new EscherianTriggerRegion(this, vertices2, new Vector2(100, ( 360 - 10 ) + ( 5 + 115 ) ), horizontalPlatforms, verticlePlatforms, 0.12f ) );

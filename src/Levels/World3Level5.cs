@@ -394,21 +394,21 @@ namespace TheBridge.Levels {
                 new EscherianTriggerRegion(this, BoxStatic.Get(BoxType.box1by1), BoxStatic.FromGridPosition(4, 1), verticals, horizontals, 0.135f, false, true)
             );
 
-            AngleRange angleReserved1 = new AngleRange();
-            angleReserved1.Add(Microsoft.Xna.Framework.MathHelper.Pi / 5, Microsoft.Xna.Framework.MathHelper.Pi / 5 * 4);
-            angleReserved1.Add(Microsoft.Xna.Framework.MathHelper.Pi / 5 * 6, Microsoft.Xna.Framework.MathHelper.Pi / 5 * 9);
-            AngleRange angleReserved2 = new AngleRange();
-            angleReserved2.Add(Microsoft.Xna.Framework.MathHelper.Pi / 5 + Microsoft.Xna.Framework.MathHelper.PiOver2, Microsoft.Xna.Framework.MathHelper.Pi / 5 * 4 + Microsoft.Xna.Framework.MathHelper.PiOver2);
-            angleReserved2.Add(Microsoft.Xna.Framework.MathHelper.Pi / 5 * 6 + Microsoft.Xna.Framework.MathHelper.PiOver2, Microsoft.Xna.Framework.MathHelper.Pi / 5 * 9 + Microsoft.Xna.Framework.MathHelper.PiOver2);
+            AngleRange inverterAngles1 = new AngleRange();
+            inverterAngles1.Add(Microsoft.Xna.Framework.MathHelper.Pi / 5, Microsoft.Xna.Framework.MathHelper.Pi / 5 * 4);
+            inverterAngles1.Add(Microsoft.Xna.Framework.MathHelper.Pi / 5 * 6, Microsoft.Xna.Framework.MathHelper.Pi / 5 * 9);
+            AngleRange inverterAngles2 = new AngleRange();
+            inverterAngles2.Add(Microsoft.Xna.Framework.MathHelper.Pi / 5 + Microsoft.Xna.Framework.MathHelper.PiOver2, Microsoft.Xna.Framework.MathHelper.Pi / 5 * 4 + Microsoft.Xna.Framework.MathHelper.PiOver2);
+            inverterAngles2.Add(Microsoft.Xna.Framework.MathHelper.Pi / 5 * 6 + Microsoft.Xna.Framework.MathHelper.PiOver2, Microsoft.Xna.Framework.MathHelper.Pi / 5 * 9 + Microsoft.Xna.Framework.MathHelper.PiOver2);
             this.LevelObjects.Add(
                 new GravityInverterRegion(this, BoxStatic.Get(BoxType.box1by3), new Vector2(534, 534), new Vector2(534, 534), 0.155f, 0.13f,
-                    angleReserved1,
+                    inverterAngles1,
                     new Vector2(552, 391), 0.951f, new Vector2(552, 734), 0.951f,
                     0.5f)
             );
             this.LevelObjects.Add(
                 new GravityInverterRegion(this, BoxStatic.Get(BoxType.box3by1), new Vector2(1068, 534), new Vector2(1068, 534), 0.115f, 0.115f,
-                    angleReserved2,
+                    inverterAngles2,
                     new Vector2(904, 572), 0.951f, new Vector2(1257, 572), 0.951f,
                     0.5f)
             );

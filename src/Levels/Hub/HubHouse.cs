@@ -59,7 +59,7 @@ namespace TheBridge.Levels.Hub
 
             this.basementTransparencyMultiplier = level.levelTitle == LevelTitle.HubWorldConfigurationIntro ? 0 : 1;
 
-            #region blablablabla
+            #region Collision outlines
 
             List<Vertices> otherVerticesList = new List<Vertices>();
             // Must be in this order, since IDs matter for PhysicalObject ID priority when collision occurs
