@@ -212,11 +212,11 @@ namespace TheBridge.Levels
 			this.LevelObjects.Add( new SingleImageScenery( this, 0.95090F, ImageType.W1L1Overlay9, new Vector2( 1590F - 182.95F, 1277F + 87.65F ), 0F, 1.25f ) );
 
 			AngleRange TriggerAnglesRight = new AngleRange();
-			TriggerAnglesRight.Add( (float) MathHelper.ToRadians( 360 - 142.875f ), (float) MathHelper.ToRadians( 360 - 37.125f ) );
+			TriggerAnglesRight.Add( MathHelper.ToRadians( 360 - 142.875f ), MathHelper.ToRadians( 360 - 37.125f ) );
 			AngleRange TriggerAnglesLeft = new AngleRange();
-			TriggerAnglesLeft.Add( (float) MathHelper.ToRadians( 360 - 112.5f ), (float) MathHelper.ToRadians( 360 - 67.5f ) );
+			TriggerAnglesLeft.Add( MathHelper.ToRadians( 360 - 112.5f ), MathHelper.ToRadians( 360 - 67.5f ) );
 			AngleRange UpperCornerShadowIgnore = new AngleRange();
-			UpperCornerShadowIgnore.Add( (float) MathHelper.ToRadians( 13.5f ), (float) MathHelper.ToRadians( 180 ) );
+			UpperCornerShadowIgnore.Add( MathHelper.ToRadians( 13.5f ), MathHelper.ToRadians( 180 ) );
 
 
 			Vertices scaled = new Vertices(new[] { new Vector2(-185, -185), new Vector2(185, -185), new Vector2(185, 185), new Vector2(0, 185), new Vector2(0, 0), new Vector2(-185, 0) });

@@ -155,7 +155,7 @@ namespace TheBridge.Levels
 
 			if (!GameWorld.EnableDarkWorlds)
 			{
-                PhysicalBodies.Add(buttonHelperPlatform = new Platform(this, 0, new Vector2(283,848), 0.7853982f, BoxStatic.Get(BoxType.box1by1), false, true));
+                PhysicalBodies.Add(buttonHelperPlatform = new Platform(this, 0, new Vector2(283,848), MathHelper.PiOver4, BoxStatic.Get(BoxType.box1by1), false, true));
 				PhysicalBodies.Add(buttonHelperPlatform2 = new Platform(this, 0, new Vector2(302,755), -0.2f, BoxStatic.Get(BoxType.boxp5by1), false, true));
 			}
 		}
@@ -220,7 +220,7 @@ namespace TheBridge.Levels
 				chain.ForceDrawOffset = true;
 				chain.ForcedDrawOffset = key.drawOffset;
 
-				LevelObjects.Add(new SingleImageScenery(this, 0.850f, ImageType.LinkBase, new Vector2(619, 320), 3.1415927f, 0.25f));
+				LevelObjects.Add(new SingleImageScenery(this, 0.850f, ImageType.LinkBase, new Vector2(619, 320), MathHelper.Pi, 0.25f));
 
                 DynamicBodies.Add(key2 = new Key(this, 0.4800000f, goal2, new Vector2(622, 537), 0, FarseerPhysics.Dynamics.GravityPlane.Normal, false));
 				key2.drawOffset = PerspectiveFinder.GetOffsetVector() * -0.8f;

@@ -274,17 +274,17 @@ namespace TheBridge.Levels
                 {
                     Vector2 moveToPosition = clock.Center - 0.3f * PerspectiveFinder.GetOffsetVector();
 
-                    float hourHandAngle = (clock.GetHoursAngle() + 4.712389f + 0.015f) % 6.2831855f;
+                    float hourHandAngle = (clock.GetHoursAngle() + 4.712389f + 0.015f) % MathHelper.TwoPi;
                     moveToPosition.X += (float)Math.Cos(hourHandAngle) * 327;
                     moveToPosition.Y += (float)Math.Sin(hourHandAngle) * 327;
                     key.body.Position = moveToPosition;
-                    key.body.Rotation = (hourHandAngle + 4.712389f) % 6.2831855f;
+                    key.body.Rotation = (hourHandAngle + 4.712389f) % MathHelper.TwoPi;
                     key.LayerDepth = clock.LayerDepth + 0.000001f;
                 }
 
                 if (physicsSimulator != null && physicsSimulator.Gravity != null)
                 {
-                    physicsSimulator.Gravity[1] = RotationHelper.AngleToVector2(clock.GetMinutesAngle() + 1.5707964f) * 1000;
+                    physicsSimulator.Gravity[1] = RotationHelper.AngleToVector2(clock.GetMinutesAngle() + MathHelper.PiOver2) * 1000;
                 }
 
                 if (GameWorld.player != null)

@@ -227,7 +227,7 @@ namespace TheBridge.LevelObjects.Gravity
             float num4 = RotationHelper.Vector2ToAngle(vector3.X, vector3.Y);
             level.physicsSimulator.Gravity[1] = num3*RotationHelper.AngleToVector2(num4 + 4.712389f);
             level.physicsSimulator.Gravity[2] = -level.physicsSimulator.Gravity[1];
-            level.physicsSimulator.Gravity[3] = num3*RotationHelper.AngleToVector2(num4 + 3.1415927f);
+            level.physicsSimulator.Gravity[3] = num3*RotationHelper.AngleToVector2(num4 + MathHelper.Pi);
             level.physicsSimulator.Gravity[4] = num3*RotationHelper.AngleToVector2(num4 + 3.6651917f);
         }
 

@@ -62,7 +62,7 @@ namespace TheBridge.LevelObjects.Gravity
             {
                 return 1f;
             }
-            float num = (3.1415927f - RotationHelper.AngleDifference(velocity, expectedMovementDirection))/3.1415927f;
+            float num = (MathHelper.Pi - RotationHelper.AngleDifference(velocity, expectedMovementDirection))/MathHelper.Pi;
             return MathUtilities.GetFakeLogistic(num);
         }
 

@@ -168,7 +168,7 @@ namespace TheBridge.LevelObjects.Platforms.Standard
 				{
 					angleDifference = 3.14159274f - angleDifference;
 				}
-				if (angleDifference > 0.7853982f)
+				if (angleDifference > MathHelper.PiOver4)
 				{
 					return;
 				}
