@@ -213,7 +213,7 @@ namespace TheBridge.Input
 
 			var capabilities = GamePad.GetCapabilities();
 
-			if (capabilities.GamePadType == GamePadType.GamePad)
+			if (capabilities.GamePadType == GamePadType.GamePad || !gamePadState.IsConnected)
 			{
 				bool containsDown = false;
 				if (gamePadState.IsButtonDown(Buttons.DPadDown) || gamePadState.ThumbSticks.Left.Y < -0.7f || gamePadState.ThumbSticks.Right.Y < -0.7f)
@@ -485,38 +485,6 @@ namespace TheBridge.Input
 					packet &= 4294967291U;
 					packet &= 4294967287U;
 				}
-			}
-			else
-			{
-				bool containsGoBack = false;
-				if (UnityEngine.Input.GetKey(UnityEngine.KeyCode.Escape))
-				{
-					containsGoBack = true;
-					if (!previousGoBack)
-					{
-						packet |= 32U;
-						lastSelect = 0;
-						previousGoBack = true;
-						PCIntegrator.previouslyUsingTouchTile = false;
-						PCIntegrator.HasEverTilted = false;
-					}
-				}
-				if (!containsGoBack)
-					previousGoBack = false;
-				bool containsPause = false;
-				if (UnityEngine.Input.GetKey(UnityEngine.KeyCode.Escape) && !GameElements.GameWorld.screens.IsPaused && !GameElements.GameWorld.screens.ContainsPauseScreen())
-				{
-					containsPause = true;
-					if (!previousPause)
-					{
-						packet |= 1024U;
-						previousPause = true;
-						PCIntegrator.previouslyUsingTouchTile = false;
-						PCIntegrator.HasEverTilted = false;
-					}
-				}
-				if (!containsPause)
-					previousPause = false;
 			}
 			if (previousPacket != packet)
 				HasMadeInput = true;
