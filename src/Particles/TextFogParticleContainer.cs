@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using TheBridge.GameElements;
 using TheBridge.Input;
 using TheBridge.Rendering;
 
@@ -127,7 +126,7 @@ namespace TheBridge.Particles
                     bool bold = piece.Bold || highlighted;
                     Vector2 size = MeasureString(piece.Text, bold);
                     Vector2 origin = piece.Centered ? size / 2f : new Vector2(0f, size.Y / 2f);
-                    if (bold || !StringManager.CurrentLanguageIsRomance())
+                    if (bold)
                     {
                         Drawer.DrawStringBold(piece.Text, position, drawColor, 0f, origin, pieceScale, spriteEffects, depth);
                     }
