@@ -215,13 +215,13 @@ namespace TheBridge.Clock
                 key.transparency = removedKeyStatesToAdd.Transparency;
                 key.transitionPosition.IsTransitioning
                     = removedKeyStatesToAdd.IsPositionTransitioning;
+                key.HasBeenPickedUp = removedKeyStatesToAdd.HasBeenPickedUp;
+                key.layerDepthBeforePickedUp
+                    = removedKeyStatesToAdd.LayerDepthBeforeGettingPickedUp;
                 if (removedKeyStatesToAdd.IsPositionTransitioning)
                 {
                     key.transitionPosition.Target = removedKeyStatesToAdd.TransitionTarget;
                     key.transitionPosition.Previous = removedKeyStatesToAdd.TransitionPrevious;
-                    key.HasBeenPickedUp = removedKeyStatesToAdd.HasBeenPickedUp;
-                    key.layerDepthBeforePickedUp
-                        = removedKeyStatesToAdd.LayerDepthBeforeGettingPickedUp;
                     long launchTime = GameClock.Now - (long)(10000000f
                         * removedKeyStatesToAdd.TransitionDonePercent);
                     key.transitionPosition.X.LaunchTime = launchTime;

@@ -11,6 +11,7 @@ using TheBridge.Effects;
 using TheBridge.GameElements;
 using TheBridge.LevelObjects.Gravity;
 using TheBridge.LevelObjects.Mechanics.Enums;
+using TheBridge.LevelObjects.PhysicalObjects;
 using TheBridge.LevelObjects.Platforms.Standard;
 using TheBridge.Levels;
 using TheBridge.Levels.Enums;
@@ -162,6 +163,7 @@ namespace TheBridge.Tests
             {
                 Block block = level.DynamicBodies.OfType<Block>().First();
                 IBacktrackStateManager blockStates = block.previousStates;
+                Key key = level.DynamicBodies.OfType<Key>().First();
                 NegativeRegionEffect veil = new NegativeRegionEffect(false);
                 VeilEffectBacktrackStateManager veilStates = new VeilEffectBacktrackStateManager(veil);
                 long now = GameClock.BacktrackNow;
@@ -169,6 +171,7 @@ namespace TheBridge.Tests
                 try
                 {
                     blockStates.Clear();
+                    key.previousStates.Clear();
                     for (int i = 1; i <= 5; i++)
                     {
                         GameClock.BacktrackNow = i * 1000000L;
@@ -176,14 +179,19 @@ namespace TheBridge.Tests
                         veil.AllFactor = 1f / i;
                         blockStates.Push();
                         veilStates.Push();
+                        key.HasBeenPickedUp = i == 5;
+                        key.previousStates.Push();
                     }
 
                     // rewound to the very time a state was stored at, that state is set, not the newer one just popped
                     GameClock.BacktrackNow = 4000000;
                     blockStates.PopAndSet();
                     veilStates.PopAndSet();
+                    key.previousStates.PopAndSet();
                     Assert.Equal(new Vector2(400, 0), block.body.Position);
                     Assert.Equal(1f / 4, veil.AllFactor);
+                    // the key, picked up after that time and at rest since, lies where it was found
+                    Assert.False(key.HasBeenPickedUp);
 
                     GameClock.BacktrackNow = 3500000;
                     blockStates.PopAndSet();
@@ -209,6 +217,8 @@ namespace TheBridge.Tests
                 finally
                 {
                     blockStates.Clear();
+                    key.previousStates.Clear();
+                    key.HasBeenPickedUp = false;
                     block.body.Position = position;
                     GameClock.BacktrackNow = now;
                 }
